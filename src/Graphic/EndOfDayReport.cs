@@ -12,7 +12,7 @@ namespace EldaRex.Graphic {
 	/// End-of-day receipt: a cash report, totals by payment type, turnover, an invoice list and
 	/// taxes, printed in that order on one page.
 	/// </summary>
-	internal class EndOfDayReport : IPosPrint {
+	internal class EndOfDayReport : IPosPrint, IDisposable {
 		private readonly BillDiary _byPaymentType;
 		/// <summary>
 		/// Maps each PosBills.EnumOut code to its printed label; a diary bill whose BillType is

@@ -4,7 +4,6 @@ using System.Drawing.Printing;
 using EldaRex.Graphic.helpers;
 using NLog;
 using PrinterDTO2.Settings;
-using static EldaRex.Ean13Label;
 
 
 namespace EldaRex.Graphic

@@ -75,16 +75,16 @@ namespace EldaRex.Graphic
                         var posItem = item as Pos2InvoiceReturnItem;
                         if (printerSet.PrintProductNumbers)
                             PosPrinterHelpers.PrintTextLine(ref _printParms,
-                                                            posItem.ProductNumber + Localize.PosSpace +
-                                                            Localize.PosLeftParentheses + item.Quantity +
-                                                            Localize.PosSpace +
+                                                            posItem.ProductNumber + PrinterStrings.WhiteSpace +
+                                                            PrinterStrings.OpenParentheses + item.Quantity +
+                                                            PrinterStrings.WhiteSpace +
                                                             (string.IsNullOrEmpty(posItem.Unit)
                                                                  ? Localize.PosQuantity
                                                                  : posItem.Unit) +
-                                                            Localize.PosRightParentheses, true);
+                                                            PrinterStrings.ClosedParentheses, true);
                         else
                             PosPrinterHelpers.PrintTextLine(ref _printParms,
-                                                            item.Quantity + Localize.PosSpace +
+                                                            item.Quantity + PrinterStrings.WhiteSpace +
                                                             (string.IsNullOrEmpty(posItem.Unit)
                                                                  ? Localize.PosQuantity
                                                                  : posItem.Unit), true);
@@ -93,13 +93,13 @@ namespace EldaRex.Graphic
                     {
                         if (printerSet.PrintProductNumbers)
                             PosPrinterHelpers.PrintTextLine(ref _printParms,
-                                                            item.ProductNumber + Localize.PosSpace +
-                                                            Localize.PosLeftParentheses + item.Quantity +
-                                                            Localize.PosSpace + Localize.PosQuantity +
-                                                            Localize.PosRightParentheses, true);
+                                                            item.ProductNumber + PrinterStrings.WhiteSpace +
+                                                            PrinterStrings.OpenParentheses + item.Quantity +
+                                                            PrinterStrings.WhiteSpace + Localize.PosQuantity +
+                                                            PrinterStrings.ClosedParentheses, true);
                         else
                             PosPrinterHelpers.PrintTextLine(ref _printParms,
-                                                            item.Quantity + Localize.PosSpace + Localize.PosQuantity, true);
+                                                            item.Quantity + PrinterStrings.WhiteSpace + Localize.PosQuantity, true);
                     }
 
                     // The product name is truncated 30 units short of the width. Its price is

@@ -11,7 +11,7 @@ namespace EldaRex.Graphic {
 	/// Monthly tax receipt: header, month title, taxes, the date and time of printing, then the
 	/// footer.
 	/// </summary>
-	public class MonthTaxes : IPosPrint {
+	public class MonthTaxes : IPosPrint, IDisposable {
 		private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 		private readonly TaxesMonthSummray _toPrintSummray;
 		private PrintParams _printParms;

@@ -115,16 +115,16 @@ namespace EldaRex.Graphic
 
                         var item2 = item as PrinterDTO2.Pos2InvoiceItem;
                         if (printerSet.PrintProductNumbers)
-                            PosPrinterHelpers.PrintTextLine(ref _printParms, item2.ProductNumber + "(" + item2.Quantity + " " + (string.IsNullOrEmpty(item2.Unit) ? Localize.PosQuantity : item2.Unit) + ")");
+                            PosPrinterHelpers.PrintTextLine(ref _printParms, item2.ProductNumber + "(" + item2.Quantity + " " + (string.IsNullOrEmpty(item2.Unit) ? Localize.PosQuantity : item2.Unit) + ")", true);
                         else
-                            PosPrinterHelpers.PrintTextLine(ref _printParms, item2.Quantity + " " + (string.IsNullOrEmpty(item2.Unit) ? Localize.PosQuantity : item2.Unit));
+                            PosPrinterHelpers.PrintTextLine(ref _printParms, item2.Quantity + " " + (string.IsNullOrEmpty(item2.Unit) ? Localize.PosQuantity : item2.Unit), true);
                     }
                     else
                     {
                         if (printerSet.PrintProductNumbers)
-                            PosPrinterHelpers.PrintTextLine(ref _printParms, item.ProductNumber + "(" + item.Quantity + " " + Localize.PosQuantity + ")");
+                            PosPrinterHelpers.PrintTextLine(ref _printParms, item.ProductNumber + "(" + item.Quantity + " " + Localize.PosQuantity + ")", true);
                         else
-                            PosPrinterHelpers.PrintTextLine(ref _printParms, item.Quantity + " " + Localize.PosQuantity);
+                            PosPrinterHelpers.PrintTextLine(ref _printParms, item.Quantity + " " + Localize.PosQuantity, true);
                     }
 
                     // The name is cut to width minus 30 so the right-aligned amount printed next
@@ -198,14 +198,14 @@ namespace EldaRex.Graphic
                     // to Print.
                     if (_settingsManager.PosPrinterSettings.PrintWidth < 250 || _settingsManager.PosPrinterSettings.TwoLineNoTaxStatment)
                     {
-                        PosPrinterHelpers.PrintTextLine(ref _printParms, Localize.NoDDVStatmentPart1);
-                        PosPrinterHelpers.PrintTextLine(ref _printParms, Localize.NoDDVStatmentPart2);
+                        PosPrinterHelpers.PrintTextLine(ref _printParms, Localize.NoDDVStatmentPart1, true);
+                        PosPrinterHelpers.PrintTextLine(ref _printParms, Localize.NoDDVStatmentPart2, true);
                     }
                     else
                     {
-                        PosPrinterHelpers.PrintTextLine(ref _printParms, Localize.NoDDVStatment);
+                        PosPrinterHelpers.PrintTextLine(ref _printParms, Localize.NoDDVStatment, true);
                     }
-                    PosPrinterHelpers.PrintTextLine(ref _printParms, Localize.NoDDVStatmentPart3);
+                    PosPrinterHelpers.PrintTextLine(ref _printParms, Localize.NoDDVStatmentPart3, true);
                     _printParms.YPos += 3;
                 }
 

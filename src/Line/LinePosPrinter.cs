@@ -253,7 +253,7 @@ namespace EldaRex.Line
                         // current culture rather than MoneyFormat.
                         txtPrice = livBonus.CreditBefor.ToString("C2");
                         LinePrintHelper.PrintLeftAndRight(port, txtName, txtPrice, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport);
-                        txtName = Localize.PointsAfter;
+                        txtName = Localize.CreditAfter;
                         txtPrice = livBonus.CreditAfter.ToString("C2");
                         LinePrintHelper.PrintLeftAndRight(port, txtName, txtPrice, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport);
                         if (livBonus.CompletedReservation != null)

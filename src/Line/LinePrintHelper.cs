@@ -182,8 +182,33 @@ namespace EldaRex.Line
             port.WaitPerLine();
         }
 
+        /// <summary>
+        /// The port cuts with the code its own settings select, so useCutCode is not read here.
+        /// </summary>
         public static void CutPaper(IPrintLines port, PrinterCutCodes useCutCode)
         {
+            if (port.CanCutPaper())
+                port.CutPaper();
+        }
+
+        /// <summary>
+        /// Prints str left-aligned over as many lines as it needs, wrapping at spaces so that a
+        /// line is no wider than width; a single word wider than width stands alone on its line.
+        /// </summary>
+        public static void PrintLineAlignedMulti(IPrintLines port, string str, int width, bool slovenianCharSupport)
+        {
+            var line = "";
+            foreach (var word in str.Split(' '))
+            {
+                if (line.Length > 0 && line.Length + 1 + word.Length > width)
+                {
+                    PrintLine(port, line, slovenianCharSupport);
+                    line = word;
+                }
+                else
+                    line = line.Length == 0 ? word : line + " " + word;
+            }
+            PrintLine(port, line, slovenianCharSupport);
         }
 
         private static void RemoveSloChars(ref string text)

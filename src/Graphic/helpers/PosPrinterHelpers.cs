@@ -26,7 +26,7 @@ namespace EldaRex.Graphic.helpers
         /// Draws at the current XPos and YPos. Only a true newline advances YPos; XPos is never
         /// reset here.
         /// </summary>
-        internal static void PrintTextLine(ref PrintParams printParams, string text, bool newline)
+        internal static void PrintTextLine(ref PrintParams printParams, string text, bool newline = false)
         {
             // Without Slovenian character support, Č, Ž and Š in both cases become plain C, Z and
             // S before drawing. Other diacritics pass through unchanged.
@@ -47,7 +47,7 @@ namespace EldaRex.Graphic.helpers
         /// With DirectionRightToLeft, XPos is the right edge of the text, which is why callers set
         /// XPos to a column's end.
         /// </summary>
-        internal static void PrintTextLineRightToLeft(ref PrintParams printParams, string text, bool newline)
+        internal static void PrintTextLineRightToLeft(ref PrintParams printParams, string text, bool newline = false)
         {
             var sf = new StringFormat
                          {
@@ -72,7 +72,7 @@ namespace EldaRex.Graphic.helpers
             }
         }
 
-        internal static void PrintTextLineRightToLeft(ref PrintParams printParams, decimal value, bool newline)
+        internal static void PrintTextLineRightToLeft(ref PrintParams printParams, decimal value, bool newline = false)
         {
             string text;
             // Negative values get a trailing minus, e.g. -5 prints "5.00-", matching the item sums
@@ -121,7 +121,7 @@ namespace EldaRex.Graphic.helpers
         /// An align value outside Left, Center and Right draws nothing and does not advance the
         /// line, even when newline is true.
         /// </summary>
-        internal static void PrintTextAlign(ref PrintParams printParams, string text, PrintAlign align, bool newline)
+        internal static void PrintTextAlign(ref PrintParams printParams, string text, PrintAlign align = PrintAlign.Left, bool newline = true)
         {
             if (align == PrintAlign.Left)
                 PrintTextLineLeft(ref printParams, text, newline);

@@ -323,6 +323,28 @@ namespace EldaRex.Graphic.helpers
             }
             return length;
         }
+
+        /// <summary>
+        /// Wraps text at spaces into lines whose TextSize fits maxWidth; a single word wider than
+        /// maxWidth stands alone on its line.
+        /// </summary>
+        public static List<string> SplitIntoLines(string text, int maxWidth, Font f)
+        {
+            var lines = new List<string>();
+            var line = "";
+            foreach (var word in text.Split(' '))
+            {
+                var longer = line.Length == 0 ? word : line + " " + word;
+                if (line.Length > 0 && TextSize(longer, f) > maxWidth)
+                {
+                    lines.Add(line);
+                    longer = word;
+                }
+                line = longer;
+            }
+            lines.Add(line);
+            return lines;
+        }
         #endregion
 
 

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using EldaRex.Settings;
+using PrinterDTO2;
+using PrinterDTO2.Settings;
+using Xunit;
+
+namespace EldaRex.Tests
+{
+    /// <summary>
+    /// Tests that print share the CUPS queue and the cups-pdf folder, so they run one at a time.
+    /// </summary>
+    [CollectionDefinition("printing", DisableParallelization = true)]
+    public class PrintingCollection
+    {
+    }
+
+    internal static class Fixtures
+    {
+        /// <summary>
+        /// The folder scripts/setup-host.sh gives cups-pdf for its output.
+        /// </summary>
+        public const string PdfDir = "/var/spool/cups-pdf/eldarex";
+
+        public static PosPrinterSettings PosSettings(string printerName = "POS80")
+        {
+            return new PosPrinterSettings
+            {
+                PrinterName = printerName,
+                PrintWidth = 280,
+                FontName = "Liberation Mono",
+                FontSize = 8,
+                SlovenianCharSupport = true,
+                Header = new PrintTextBlock { Lines = new List<string> { "Shop Ena", "Main Street 1", "Ljubljana" }, Alingment = 0 },
+                Footer = new PrintTextBlock { Lines = new List<string> { "Thank you" }, Alingment = 0 },
+                StaffPrint = true,
+                StaffPrintLoc = -1,
+                StaffPrefix = "Cashier:",
+                StaffPrintAlign = -1,
+                PrintClient = true
+            };
+        }
+
+        public static SerialPrinterSettings SerialSettings(string portName = "/dev/null")
+        {
+            return new SerialPrinterSettings
+            {
+                PortName = portName,
+                BaudRate = 9600,
+                DataBits = 8,
+                StopBits = 1,
+                CodePage = 852,
+                SelectedCutCode = PrinterCutCodes.Epson,
+                Width = 42,
+                EndLines = 3
+            };
+        }
+
+        /// <summary>
+        /// Saves both settings with SettingsManager into a new folder and gives a FentetorPrinter
+        /// that loads them, as a program using the library would.
+        /// </summary>
+        public static FentetorPrinter Printer(PosPrinterSettings pos, SerialPrinterSettings serial, bool printByLines = false)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            var dir = Path.Combine(Path.GetTempPath(), "eldarex-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var posPath = Path.Combine(dir, "pos.json");
+            var serialPath = Path.Combine(dir, "serial.json");
+            Assert.True(SettingsManager.SavePrinterSettings(pos, posPath));
+            Assert.True(SettingsManager.SaveSerialSettings(serial, serialPath));
+            return new FentetorPrinter(posPath, serialPath, printByLines);
+        }
+
+        public static string Run(string file, string args)
+        {
+            var psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var p = Process.Start(psi))
+            {
+                var output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// Runs a print that must return true and waits, bounded, for the PDF it makes; returns
+        /// that PDF's path.
+        /// </summary>
+        public static string PrintToPdf(Func<bool> print)
+        {
+            var before = new HashSet<string>(Directory.GetFiles(PdfDir));
+            Assert.True(print());
+            var watch = Stopwatch.StartNew();
+            while (watch.Elapsed < TimeSpan.FromSeconds(60))
+            {
+                var pdf = Directory.GetFiles(PdfDir).FirstOrDefault(f => !before.Contains(f) && f.EndsWith(".pdf"));
+                if (pdf != null && Run("lpstat", "-o").Trim().Length == 0)
+                    return pdf;
+                Thread.Sleep(200);
+            }
+            throw new TimeoutException("no PDF in " + PdfDir);
+        }
+
+        /// <summary>
+        /// The PDF's text as pdftotext lays it out; runs of spaces are kept.
+        /// </summary>
+        public static string PdfText(string pdf)
+        {
+            return Run("pdftotext", "-layout \"" + pdf + "\" -");
+        }
+
+        /// <summary>
+        /// Makes a pseudo-terminal with socat, hands its name to print, which must return true,
+        /// and returns the bytes that arrived at socat's end.
+        /// </summary>
+        public static byte[] PrintToSerial(Func<string, bool> print)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "eldarex-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var port = Path.Combine(dir, "printer");
+            var output = Path.Combine(dir, "received");
+            using (var socat = Process.Start(new ProcessStartInfo("socat",
+                "-u PTY,link=" + port + ",raw,echo=0 CREATE:" + output) { UseShellExecute = false }))
+            {
+                try
+                {
+                    var watch = Stopwatch.StartNew();
+                    while (!File.Exists(port) && watch.Elapsed < TimeSpan.FromSeconds(10))
+                        Thread.Sleep(50);
+                    Assert.True(print(port));
+                    // The port is closed when print returns; wait until the bytes stop coming.
+                    long size = -1;
+                    while (watch.Elapsed < TimeSpan.FromSeconds(20))
+                    {
+                        Thread.Sleep(300);
+                        var now = File.Exists(output) ? new FileInfo(output).Length : 0;
+                        if (now == size && now > 0) break;
+                        size = now;
+                    }
+                }
+                finally
+                {
+                    socat.Kill();
+                }
+                return File.Exists(output) ? File.ReadAllBytes(output) : new byte[0];
+            }
+        }
+
+        public static string Cp852(byte[] bytes)
+        {
+            return System.Text.Encoding.GetEncoding(852).GetString(bytes);
+        }
+
+        public static PrintInvoice Invoice()
+        {
+            return new PrintInvoice
+            {
+                Number = "0815",
+                InvDate = new DateTime(2026, 3, 4, 9, 30, 0),
+                Taxed = true,
+                Items = new List<PrintInvoiceItem>
+                {
+                    new PrintInvoiceItem { ProductNumber = "P1", ProductName = "Coffee beans", Quantity = 2, PriceSum = 10.00m, Ddv = 22 },
+                    new Pos2InvoiceItem { ProductNumber = "P2", ProductName = "Tea", Quantity = 1.5m, Unit = "kg", PriceSum = 4.00m, Ddv = 9.5m }
+                },
+                Taxes = new Taxes { DDV1 = 22, Base1 = 10.00m, Ddv1Sum = 2.20m, DDV2 = 9.5m, Base2 = 4.00m, Ddv2Sum = 0.38m },
+                PopByProduct = 1.25m,
+                Total = 15.33m,
+                PaymentTypeName = "Card",
+                StaffName = "Ana Novak"
+            };
+        }
+    }
+}
