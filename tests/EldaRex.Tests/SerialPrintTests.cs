@@ -1,0 +1,252 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PrinterDTO2;
+using PrinterDTO2.Settings;
+using Xunit;
+
+namespace EldaRex.Tests
+{
+    /// <summary>
+    /// Each line document through FentetorPrinter with PrintToSerial, read back from the far end
+    /// of a socat pseudo-terminal.
+    /// </summary>
+    [Collection("printing")]
+    public class SerialPrintTests
+    {
+        private static readonly byte[] EpsonCut = { 0x1b, 0x69 };
+
+        private static byte[] Print(Func<FentetorPrinter, bool> print, PosPrinterSettings pos = null, Action<SerialPrinterSettings> setSerial = null)
+        {
+            pos = pos ?? Fixtures.PosSettings();
+            pos.PrintToSerial = true;
+            return Fixtures.PrintToSerial(port =>
+            {
+                var serial = Fixtures.SerialSettings(port);
+                setSerial?.Invoke(serial);
+                return print(Fixtures.Printer(pos, serial));
+            });
+        }
+
+        /// <summary>
+        /// The text before the cut code, as lines; the cut code must end the bytes.
+        /// </summary>
+        private static string[] LinesBeforeCut(byte[] bytes)
+        {
+            Assert.Equal(EpsonCut, bytes.Skip(bytes.Length - 2).ToArray());
+            return Fixtures.Cp852(bytes.Take(bytes.Length - 2).ToArray()).Split('\n');
+        }
+
+        [Fact]
+        public void SalesInvoiceArrivesAsLinesAtTheWidthThenBlankLinesAndTheCut()
+        {
+            var inv = Fixtures.Invoice();
+            inv.Comment = "Please keep this receipt, it is needed for returns and exchanges within thirty days";
+            inv.Client = new Client { ClientID = 5, IsFirm = true, Name = "Čebelarstvo Žagar in Šolar d.o.o. Spodnja Šiška", Address = "Ulica 1", PostNum = "1000", PostName = "Ljubljana", TaxNumber = "SI333" };
+
+            var lines = LinesBeforeCut(Print(p => p.PrintInvoice(inv)));
+
+            Assert.Equal(new[]
+            {
+                "                 Shop Ena",
+                "              Main Street 1",
+                "                Ljubljana",
+                "------------------------------------------",
+                "",
+                "Za kupca:",
+                "Cebelarstvo Zagar in Solar d.o.o. Spodnja",
+                "Siska",
+                "Ulica 1",
+                "1000 Ljubljana",
+                "ID za DDV: SI333",
+                "------------------------------------------",
+                "",
+                "Racun st.: 0815",
+                "Datum: 03/04/2026               Cas: 09:30",
+                "------------------------------------------",
+                "2 kos",
+                "Coffee beans                         12.20",
+                "1.5 kg",
+                "Tea                                   4.38",
+                "",
+                "------------------------------------------",
+                "Popust na izdelke                     1.25",
+                "------------------------------------------",
+                "Za placilo                           15.33",
+                "",
+                "",
+                "Stopnja       Osnova       DDV      Skupaj",
+                "22.00%         10.00      2.20       12.20",
+                "9.50%           4.00      0.38        4.38",
+                "",
+                "Nacin placila: Card",
+                "Cashier: Ana Novak",
+                "Please keep this receipt, it is needed for",
+                "returns and exchanges within thirty days",
+                "                Thank you",
+                "", "", "", ""
+            }, lines);
+        }
+
+        [Fact]
+        public void CanteenInvoiceKeepsSlovenianLettersInTheCodePageAndLabelsTheCreditAfterTheSale()
+        {
+            var pos = Fixtures.PosSettings();
+            pos.SlovenianCharSupport = false;
+            var inv = new QuabenixInvoice
+            {
+                Number = "0902", InvDate = new DateTime(2026, 5, 6, 11, 0, 0), Taxed = false,
+                Items = new List<PrintInvoiceItem> { new QuabenixInvoiceItem { ProductName = "Lunch menu", Quantity = 1, Unit = "por", Price = 5.50m, PriceSum = 5.50m } },
+                Total = 5.50m, PaymentTypeName = "Card credit",
+                ClientID = 9, Heading = "Canteen", ClientName = "Ivan Horvat", CardNumber = "C-4711", CreditBefor = 20.00m, CreditAfter = 14.50m
+            };
+
+            var bytes = Print(p => p.PrintInvoice(inv), pos);
+            var lines = LinesBeforeCut(bytes);
+
+            Assert.Contains("Št. dobavnice:0902", lines);
+            Assert.Contains("1.00 por".PadRight(34) + "5.50/por", lines);
+            Assert.Contains("DDV ni obračunan po 1. odst.", lines);
+            Assert.Single(lines, l => l.StartsWith("Dobroimetje pred nakupom:") && l.EndsWith("20.00"));
+            Assert.Single(lines, l => l.StartsWith("Dobroimetje po nakupu:") && l.EndsWith("14.50"));
+            Assert.DoesNotContain(lines, l => l.StartsWith("Točke"));
+            // Š and č in code page 852.
+            Assert.Contains((byte)0xE6, bytes);
+            Assert.Contains((byte)0x9F, bytes);
+        }
+
+        [Fact]
+        public void TwoLineProductNamePutsTheWholeWordsThatFitAboveTheRestBesideThePrice()
+        {
+            var pos = Fixtures.PosSettings();
+            pos.TwoLinePrdName = true;
+            var inv = Fixtures.Invoice();
+            inv.Items = new List<PrintInvoiceItem>
+            {
+                new PrintInvoiceItem { ProductName = "Organic whole bean coffee from Ethiopia dark roast", Quantity = 1, PriceSum = 10.00m, Ddv = 22 },
+                new PrintInvoiceItem { ProductName = "Green tea", Quantity = 1, PriceSum = 4.00m, Ddv = 22 }
+            };
+
+            var lines = LinesBeforeCut(Print(p => p.PrintInvoice(inv), pos)).ToList();
+
+            var at = lines.IndexOf("Organic whole bean coffee from");
+            Assert.True(at > 0);
+            Assert.Equal(" Ethiopia dark roast                 12.20", lines[at + 1]);
+            Assert.Equal("Green tea                             4.88", lines[at + 3]);
+        }
+
+        [Fact]
+        public void EndOfDayReportArrivesWithTheComputedSums()
+        {
+            var diary = new BillDiary
+            {
+                RegisterAtStart = 100.00m, RegisterAtEnd = 250.50m,
+                Bills = new List<BillsSummary> { new BillsSummary { BillType = 1, Quantity = 3, Total = 160.50m }, new BillsSummary { BillType = 3, Quantity = 1, Total = -10.00m } }
+            };
+            var byPayments = new BillDiary { Bills = new List<BillsSummary> { new BillsSummary { Name = "Cash", Quantity = 3, Total = 160.50m }, new BillsSummary { Name = "Card", Quantity = 2, Total = 39.50m } } };
+            var turnOver = new TurnOverForDay { Date = new DateTime(2026, 6, 1), Turnover = new List<InvoicedSummary> { new InvoicedSummary { IsService = false, Quantity = 7, Sum = 180.00m }, new InvoicedSummary { IsService = true, Quantity = 2, Sum = 20.00m } } };
+            var invoices = new List<PosInvSummary> { new PosInvSummary { ClientInvoiceID = 17, Total = 50.00m }, new PosInvSummary { ClientInvoiceID = 12, Discount = 1.50m, Total = 150.00m } };
+            var taxes = new TaxSummary { DDV1 = 22, Base1 = 163.93m, Ddv1Sum = 36.07m };
+
+            var lines = LinesBeforeCut(Print(p => p.PrintDayReport(diary, turnOver, byPayments, invoices, taxes, "Eva")));
+
+            Assert.Equal(new[]
+            {
+                "Izdelal: Eva",
+                "Dnevno porocilo",
+                "Za dan:                         06/01/2026",
+                "           Blagajnisko porocilo",
+                "------------------------------------------",
+                "Stanje ob zacetku                   100.00",
+                "Gotovina iz racunov (3)             160.50",
+                "Dvig gotovine (1)                   -10.00",
+                "------------------------------------------",
+                "Stanje ob koncu                     250.50",
+                "",
+                "          Po placilnih sredstvih",
+                "------------------------------------------",
+                "Cash (3)                            160.50",
+                "Card (2)                             39.50",
+                "------------------------------------------",
+                "Skupaj                              200.00",
+                "",
+                "               Promet dneva",
+                "------------------------------------------",
+                "Izdelki(7)                          180.00",
+                "Storitve(2)                          20.00",
+                "------------------------------------------",
+                "",
+                "          Racuni od 0012 do 0017",
+                "Racun                 Popust        Skupaj",
+                "------------------------------------------",
+                "0017                    0.00         50.00",
+                "0012                    1.50        150.00",
+                "------------------------------------------",
+                "Skupaj                              200.00",
+                "",
+                "",
+                "Stopnja       Osnova       DDV       Vsota",
+                "------------------------------------------",
+                "22.00%        163.93     36.07      200.00",
+                "", "", "", ""
+            }, lines.Skip(4));
+        }
+
+        [Fact]
+        public void CashRegisterBillArrivesWithItsKindAndAmount()
+        {
+            var bill = new PrintBill { Number = "B-77", DateBill = new DateTime(2026, 7, 8, 16, 45, 0), BillTypeID = (int)BillType.CashDeposit, Cash = 300.00m, StaffName = "Luka" };
+
+            var lines = LinesBeforeCut(Print(p => p.CashRegisterPrint(bill)));
+
+            Assert.Equal(new[]
+            {
+                "Blagajniski listek",
+                "B-77",
+                "Datum: 07/08/2026               Cas: 16:45",
+                "------------------------------------------",
+                "",
+                "Polog gotovine",
+                "------------------------------------------",
+                "Za placilo                      EUR 300.00",
+                "",
+                "Cashier: Luka",
+                "", "", "", ""
+            }, lines.Skip(4));
+        }
+
+        [Fact]
+        public void MonthTaxesArriveWithBasePlusTaxAndThePrintingDate()
+        {
+            var month = new TaxesMonthSummray { Month = 3, Year = 2026, DDV1 = 22, Base1 = 1000.00m, Ddv1Sum = 220.00m, DDV2 = 9.5m, Base2 = 200.00m, Ddv2Sum = 19.00m };
+
+            var lines = LinesBeforeCut(Print(p => p.PrintMonthTaxes(month)));
+
+            Assert.Equal(new[]
+            {
+                "",
+                "Stopnja       Osnova       DDV       Vsota",
+                "------------------------------------------",
+                "22.00%      1,000.00    220.00    1,220.00",
+                "9.50%         200.00     19.00      219.00"
+            }, lines.Skip(4).Take(5));
+            Assert.StartsWith("Datum: " + DateTime.Now.ToShortDateString(), lines[9]);
+        }
+
+        [Fact]
+        public void CutCodeNoneSendsNothingAndCustomSendsTheConfiguredBytes()
+        {
+            var bill = new PrintBill { Number = "B-78", BillTypeID = 1, Cash = 1 };
+
+            var none = Print(p => p.CashRegisterPrint(bill), setSerial: s => s.SelectedCutCode = PrinterCutCodes.None);
+            var custom = Print(p => p.CashRegisterPrint(bill), setSerial: s =>
+            {
+                s.SelectedCutCode = PrinterCutCodes.Custom;
+                s.CustomCutCode = new byte[] { 0x1d, 0x56, 0x42, 0x00 };
+            });
+
+            Assert.Equal(new byte[] { 0x0a, 0x0a, 0x0a }, none.Skip(none.Length - 3));
+            Assert.Equal(new byte[] { 0x0a, 0x1d, 0x56, 0x42, 0x00 }, custom.Skip(custom.Length - 5));
+        }
+    }
+}
