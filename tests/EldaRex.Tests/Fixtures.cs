@@ -177,5 +177,33 @@ namespace EldaRex.Tests
                 StaffName = "Ana Novak"
             };
         }
+
+        /// <summary>
+        /// Prints an end-of-day report of two cash movements, two payment types, products and
+        /// services, invoices 17 and 12, and one tax rate.
+        /// </summary>
+        public static bool PrintDayReport(FentetorPrinter printer)
+        {
+                var diary = new BillDiary
+                {
+                    RegisterAtStart = 100.00m, RegisterAtEnd = 250.50m,
+                    Bills = new List<BillsSummary> { new BillsSummary { BillType = 1, Quantity = 3, Total = 160.50m }, new BillsSummary { BillType = 3, Quantity = 1, Total = -10.00m } }
+                };
+                var byPayments = new BillDiary { Bills = new List<BillsSummary> { new BillsSummary { Name = "Cash", Quantity = 3, Total = 160.50m }, new BillsSummary { Name = "Card", Quantity = 2, Total = 39.50m } } };
+                var turnOver = new TurnOverForDay { Date = new DateTime(2026, 6, 1), Turnover = new List<InvoicedSummary> { new InvoicedSummary { IsService = false, Quantity = 7, Sum = 180.00m }, new InvoicedSummary { IsService = true, Quantity = 2, Sum = 20.00m } } };
+                var invoices = new List<PosInvSummary> { new PosInvSummary { ClientInvoiceID = 17, Total = 50.00m }, new PosInvSummary { ClientInvoiceID = 12, Discount = 1.50m, Total = 150.00m } };
+                var taxes = new TaxSummary { DDV1 = 22, Base1 = 163.93m, Ddv1Sum = 36.07m };
+            return printer.PrintDayReport(diary, turnOver, byPayments, invoices, taxes, "Eva");
+        }
+
+        public static PrintBill Bill()
+        {
+            return new PrintBill { Number = "B-77", DateBill = new DateTime(2026, 7, 8, 16, 45, 0), BillTypeID = (int)BillType.CashDeposit, Cash = 300.00m, StaffName = "Luka" };
+        }
+
+        public static TaxesMonthSummray Month()
+        {
+            return new TaxesMonthSummray { Month = 3, Year = 2026, DDV1 = 22, Base1 = 1000.00m, Ddv1Sum = 220.00m, DDV2 = 9.5m, Base2 = 200.00m, Ddv2Sum = 19.00m };
+        }
     }
 }

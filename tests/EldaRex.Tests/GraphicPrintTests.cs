@@ -144,18 +144,9 @@ namespace EldaRex.Tests
         [Fact]
         public void EndOfDayReportIsDrawnWithCashPaymentsTurnoverInvoicesAndTaxes()
         {
-            var diary = new BillDiary
-            {
-                RegisterAtStart = 100.00m, RegisterAtEnd = 250.50m,
-                Bills = new List<BillsSummary> { new BillsSummary { BillType = 1, Quantity = 3, Total = 160.50m }, new BillsSummary { BillType = 3, Quantity = 1, Total = -10.00m } }
-            };
-            var byPayments = new BillDiary { Bills = new List<BillsSummary> { new BillsSummary { Name = "Cash", Quantity = 3, Total = 160.50m }, new BillsSummary { Name = "Card", Quantity = 2, Total = 39.50m } } };
-            var turnOver = new TurnOverForDay { Date = new DateTime(2026, 6, 1), Turnover = new List<InvoicedSummary> { new InvoicedSummary { IsService = false, Quantity = 7, Sum = 180.00m }, new InvoicedSummary { IsService = true, Quantity = 2, Sum = 20.00m } } };
-            var invoices = new List<PosInvSummary> { new PosInvSummary { ClientInvoiceID = 17, Total = 50.00m }, new PosInvSummary { ClientInvoiceID = 12, Discount = 1.50m, Total = 150.00m } };
-            var taxes = new TaxSummary { DDV1 = 22, Base1 = 163.93m, Ddv1Sum = 36.07m };
             var printer = Fixtures.Printer(Fixtures.PosSettings(), Fixtures.SerialSettings());
 
-            var text = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.PrintDayReport(diary, turnOver, byPayments, invoices, taxes, "Eva")));
+            var text = Fixtures.PdfText(Fixtures.PrintToPdf(() => Fixtures.PrintDayReport(printer)));
 
             AssertInOrder(text, "Shop Ena", "Izdelal: Eva", "06/01/2026",
                 "Stanje ob za", "100.00", "iz ra", "(3)", "160.50", "Dvig gotovine (1)", "10.00", "Stanje ob koncu", "250.50",
@@ -168,10 +159,9 @@ namespace EldaRex.Tests
         [Fact]
         public void CashRegisterBillIsDrawnWithKindAmountAndStaff()
         {
-            var bill = new PrintBill { Number = "B-77", DateBill = new DateTime(2026, 7, 8, 16, 45, 0), BillTypeID = (int)BillType.CashDeposit, Cash = 300.00m, StaffName = "Luka" };
             var printer = Fixtures.Printer(Fixtures.PosSettings(), Fixtures.SerialSettings());
 
-            var text = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.CashRegisterPrint(bill)));
+            var text = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.CashRegisterPrint(Fixtures.Bill())));
 
             AssertInOrder(text, "Shop Ena", "B-77", "07/08/2026", "16:45", "Polog gotovine", "EUR 300.00", "Cashier: Luka");
         }
@@ -179,10 +169,9 @@ namespace EldaRex.Tests
         [Fact]
         public void MonthTaxesAreDrawnUnderTheMonthAndYear()
         {
-            var month = new TaxesMonthSummray { Month = 3, Year = 2026, DDV1 = 22, Base1 = 1000.00m, Ddv1Sum = 220.00m, DDV2 = 9.5m, Base2 = 200.00m, Ddv2Sum = 19.00m };
             var printer = Fixtures.Printer(Fixtures.PosSettings(), Fixtures.SerialSettings());
 
-            var text = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.PrintMonthTaxes(month)));
+            var text = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.PrintMonthTaxes(Fixtures.Month())));
 
             AssertInOrder(text, "Shop Ena", "March 2026", "Stopnja", "22.00%", "1,000.00", "220.00", "1,220.00",
                 "9.50%", "200.00", "19.00", "219.00", "Thank you");

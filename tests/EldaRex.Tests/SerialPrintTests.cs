@@ -138,17 +138,8 @@ namespace EldaRex.Tests
         [Fact]
         public void EndOfDayReportArrivesWithTheComputedSums()
         {
-            var diary = new BillDiary
-            {
-                RegisterAtStart = 100.00m, RegisterAtEnd = 250.50m,
-                Bills = new List<BillsSummary> { new BillsSummary { BillType = 1, Quantity = 3, Total = 160.50m }, new BillsSummary { BillType = 3, Quantity = 1, Total = -10.00m } }
-            };
-            var byPayments = new BillDiary { Bills = new List<BillsSummary> { new BillsSummary { Name = "Cash", Quantity = 3, Total = 160.50m }, new BillsSummary { Name = "Card", Quantity = 2, Total = 39.50m } } };
-            var turnOver = new TurnOverForDay { Date = new DateTime(2026, 6, 1), Turnover = new List<InvoicedSummary> { new InvoicedSummary { IsService = false, Quantity = 7, Sum = 180.00m }, new InvoicedSummary { IsService = true, Quantity = 2, Sum = 20.00m } } };
-            var invoices = new List<PosInvSummary> { new PosInvSummary { ClientInvoiceID = 17, Total = 50.00m }, new PosInvSummary { ClientInvoiceID = 12, Discount = 1.50m, Total = 150.00m } };
-            var taxes = new TaxSummary { DDV1 = 22, Base1 = 163.93m, Ddv1Sum = 36.07m };
 
-            var lines = LinesBeforeCut(Print(p => p.PrintDayReport(diary, turnOver, byPayments, invoices, taxes, "Eva")));
+            var lines = LinesBeforeCut(Print(Fixtures.PrintDayReport));
 
             Assert.Equal(new[]
             {
@@ -195,9 +186,8 @@ namespace EldaRex.Tests
         [Fact]
         public void CashRegisterBillArrivesWithItsKindAndAmount()
         {
-            var bill = new PrintBill { Number = "B-77", DateBill = new DateTime(2026, 7, 8, 16, 45, 0), BillTypeID = (int)BillType.CashDeposit, Cash = 300.00m, StaffName = "Luka" };
 
-            var lines = LinesBeforeCut(Print(p => p.CashRegisterPrint(bill)));
+            var lines = LinesBeforeCut(Print(p => p.CashRegisterPrint(Fixtures.Bill())));
 
             Assert.Equal(new[]
             {
@@ -218,9 +208,8 @@ namespace EldaRex.Tests
         [Fact]
         public void MonthTaxesArriveWithBasePlusTaxAndThePrintingDate()
         {
-            var month = new TaxesMonthSummray { Month = 3, Year = 2026, DDV1 = 22, Base1 = 1000.00m, Ddv1Sum = 220.00m, DDV2 = 9.5m, Base2 = 200.00m, Ddv2Sum = 19.00m };
 
-            var lines = LinesBeforeCut(Print(p => p.PrintMonthTaxes(month)));
+            var lines = LinesBeforeCut(Print(p => p.PrintMonthTaxes(Fixtures.Month())));
 
             Assert.Equal(new[]
             {
