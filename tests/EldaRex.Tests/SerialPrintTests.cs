@@ -138,7 +138,6 @@ namespace EldaRex.Tests
         [Fact]
         public void EndOfDayReportArrivesWithTheComputedSums()
         {
-
             var lines = LinesBeforeCut(Print(Fixtures.PrintDayReport));
 
             Assert.Equal(new[]
@@ -186,7 +185,6 @@ namespace EldaRex.Tests
         [Fact]
         public void CashRegisterBillArrivesWithItsKindAndAmount()
         {
-
             var lines = LinesBeforeCut(Print(p => p.CashRegisterPrint(Fixtures.Bill())));
 
             Assert.Equal(new[]
@@ -208,7 +206,6 @@ namespace EldaRex.Tests
         [Fact]
         public void MonthTaxesArriveWithBasePlusTaxAndThePrintingDate()
         {
-
             var lines = LinesBeforeCut(Print(p => p.PrintMonthTaxes(Fixtures.Month())));
 
             Assert.Equal(new[]
