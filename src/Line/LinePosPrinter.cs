@@ -259,17 +259,15 @@ namespace EldaRex.Line
                         if (livBonus.CompletedReservation != null)
                         {
                             LinePrintHelper.PrintLineAligned(port, Localize.QuabenixReservationClosed + livBonus.CompletedReservation.Id, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
-                            // For a completed reservation, meal number 4 prints as the cold meal
+                            // For a completed reservation, meal number 5 prints as the cold meal
                             // label and any other number is printed as it is.
                             LinePrintHelper.PrintLineAligned(port, Localize.ForDay + livBonus.CompletedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift + livBonus.CompletedReservation.SelectedTime + " " +
-                                                                   (livBonus.CompletedReservation.SelectedMeal != 4 ? Localize.QuabenixMeal + " " + livBonus.CompletedReservation.SelectedMeal : Localize.QuabenixColdMeal),
+                                                                   (livBonus.CompletedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + livBonus.CompletedReservation.SelectedMeal : Localize.QuabenixColdMeal),
                                 _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
                         }
                         if (livBonus.AddedReservation != null)
                         {
                             LinePrintHelper.PrintLineAligned(port, Localize.QuabenixNewReservation + livBonus.AddedReservation.Id, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
-                            // For an added reservation the cold meal check uses 5, not 4 as for
-                            // completed reservations.
                             LinePrintHelper.PrintLineAligned(port, Localize.ForDay + livBonus.AddedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift + livBonus.AddedReservation.SelectedTime + " " +
                                                                    (livBonus.AddedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + livBonus.AddedReservation.SelectedMeal : Localize.QuabenixColdMeal),
                                 _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);

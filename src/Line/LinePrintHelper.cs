@@ -176,7 +176,7 @@ namespace EldaRex.Line
         /// </summary>
         private static void PrintLine(IPrintLines port, string str, bool slovenianCharSupport)
         {
-            if (slovenianCharSupport)
+            if (!slovenianCharSupport)
                 RemoveSloChars(ref str);
             port.WriteLine(str);
             port.WaitPerLine();

@@ -103,16 +103,16 @@ namespace EldaRex.Tests
                 Items = new List<PrintInvoiceItem> { new QuabenixInvoiceItem { ProductName = "Lunch menu", Quantity = 1, Unit = "por", Price = 5.50m, PriceSum = 5.50m } },
                 Total = 5.50m, PaymentTypeName = "Card credit",
                 ClientID = 9, Heading = "Canteen", ClientName = "Ivan Horvat", CardNumber = "C-4711", CreditBefor = 20.00m, CreditAfter = 14.50m,
-                CompletedReservation = new QuabenixReservation { Id = 31, ForDay = new DateTime(2026, 5, 6), SelectedTime = "11:00", SelectedMeal = 2 },
-                AddedReservation = new QuabenixReservation { Id = 32, ForDay = new DateTime(2026, 5, 7), SelectedTime = "12:00", SelectedMeal = 5 }
+                CompletedReservation = new QuabenixReservation { Id = 31, ForDay = new DateTime(2026, 5, 6), SelectedTime = "11:00", SelectedMeal = 5 },
+                AddedReservation = new QuabenixReservation { Id = 32, ForDay = new DateTime(2026, 5, 7), SelectedTime = "12:00", SelectedMeal = 2 }
             };
             var printer = Fixtures.Printer(Fixtures.PosSettings(), Fixtures.SerialSettings());
 
             var text = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.PrintInvoice(inv)));
 
             AssertInOrder(text, "dobavnice:0902", "1.00 por", "Lunch menu", "EUR 5.50", "Canteen", "Ivan Horvat", "C-4711",
-                "pred nakupom", "20.00", "po nakupu", "14.50", "rezervacija: 31", "05/06/2026", "11:00", "obrok 2",
-                "Nova rezervacija: 32", "05/07/2026", "12:00", "hladni obrok");
+                "pred nakupom", "20.00", "po nakupu", "14.50", "rezervacija: 31", "05/06/2026", "11:00", "hladni obrok",
+                "Nova rezervacija: 32", "05/07/2026", "12:00", "obrok 2");
         }
 
         [Fact]

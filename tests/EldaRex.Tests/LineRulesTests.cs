@@ -27,7 +27,7 @@ namespace EldaRex.Tests
         }
 
         [Fact]
-        public void AlignmentsPadOnTheLeftAndReplaceSlovenianLettersWhenAsked()
+        public void AlignmentsPadOnTheLeftAndReplaceSlovenianLettersWithoutSupport()
         {
             var port = new RecordingPort();
 
@@ -39,7 +39,7 @@ namespace EldaRex.Tests
             LinePrintHelper.PrintLineAligned(port, "Čaša Žoge", 10, false, PrintAlign.Left);
             LinePrintHelper.PrintLeftAndRight(port, "Total", "9.50", 12, false);
 
-            Assert.Equal(new[] { "abc", "   abc", "       abc", "abcdefghijkl", "Casa Zoge", "Čaša Žoge", "Total   9.50" }, port.Lines);
+            Assert.Equal(new[] { "abc", "   abc", "       abc", "abcdefghijkl", "Čaša Žoge", "Casa Zoge", "Total   9.50" }, port.Lines);
         }
 
         [Fact]

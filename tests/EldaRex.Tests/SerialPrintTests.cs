@@ -54,15 +54,15 @@ namespace EldaRex.Tests
                 "------------------------------------------",
                 "",
                 "Za kupca:",
-                "Cebelarstvo Zagar in Solar d.o.o. Spodnja",
-                "Siska",
+                "Čebelarstvo Žagar in Šolar d.o.o. Spodnja",
+                "Šiška",
                 "Ulica 1",
                 "1000 Ljubljana",
                 "ID za DDV: SI333",
                 "------------------------------------------",
                 "",
-                "Racun st.: 0815",
-                "Datum: 03/04/2026               Cas: 09:30",
+                "Račun št.: 0815",
+                "Datum: 03/04/2026               Čas: 09:30",
                 "------------------------------------------",
                 "2 kos",
                 "Coffee beans                         12.20",
@@ -72,14 +72,14 @@ namespace EldaRex.Tests
                 "------------------------------------------",
                 "Popust na izdelke                     1.25",
                 "------------------------------------------",
-                "Za placilo                           15.33",
+                "Za plačilo                           15.33",
                 "",
                 "",
                 "Stopnja       Osnova       DDV      Skupaj",
                 "22.00%         10.00      2.20       12.20",
                 "9.50%           4.00      0.38        4.38",
                 "",
-                "Nacin placila: Card",
+                "Način plačila: Card",
                 "Cashier: Ana Novak",
                 "Please keep this receipt, it is needed for",
                 "returns and exchanges within thirty days",
@@ -89,20 +89,22 @@ namespace EldaRex.Tests
         }
 
         [Fact]
-        public void CanteenInvoiceKeepsSlovenianLettersInTheCodePageAndLabelsTheCreditAfterTheSale()
+        public void CanteenInvoiceKeepsSlovenianLettersOnlyWithSupportAndLabelsCreditAndColdMeal()
         {
-            var pos = Fixtures.PosSettings();
-            pos.SlovenianCharSupport = false;
             var inv = new QuabenixInvoice
             {
                 Number = "0902", InvDate = new DateTime(2026, 5, 6, 11, 0, 0), Taxed = false,
                 Items = new List<PrintInvoiceItem> { new QuabenixInvoiceItem { ProductName = "Lunch menu", Quantity = 1, Unit = "por", Price = 5.50m, PriceSum = 5.50m } },
                 Total = 5.50m, PaymentTypeName = "Card credit",
-                ClientID = 9, Heading = "Canteen", ClientName = "Ivan Horvat", CardNumber = "C-4711", CreditBefor = 20.00m, CreditAfter = 14.50m
+                ClientID = 9, Heading = "Canteen", ClientName = "Urška Čeh", CardNumber = "C-4711", CreditBefor = 20.00m, CreditAfter = 14.50m,
+                CompletedReservation = new QuabenixReservation { Id = 31, ForDay = new DateTime(2026, 5, 6), SelectedTime = "11:00", SelectedMeal = 5 }
             };
+            var plain = Fixtures.PosSettings();
+            plain.SlovenianCharSupport = false;
 
-            var bytes = Print(p => p.PrintInvoice(inv), pos);
+            var bytes = Print(p => p.PrintInvoice(inv));
             var lines = LinesBeforeCut(bytes);
+            var plainLines = LinesBeforeCut(Print(p => p.PrintInvoice(inv), plain));
 
             Assert.Contains("Št. dobavnice:0902", lines);
             Assert.Contains("1.00 por".PadRight(34) + "5.50/por", lines);
@@ -110,9 +112,13 @@ namespace EldaRex.Tests
             Assert.Single(lines, l => l.StartsWith("Dobroimetje pred nakupom:") && l.EndsWith("20.00"));
             Assert.Single(lines, l => l.StartsWith("Dobroimetje po nakupu:") && l.EndsWith("14.50"));
             Assert.DoesNotContain(lines, l => l.StartsWith("Točke"));
-            // Š and č in code page 852.
-            Assert.Contains((byte)0xE6, bytes);
-            Assert.Contains((byte)0x9F, bytes);
+            Assert.Contains("Za dan: 05/06/2026, izmena: 11:00 hladni obrok", lines);
+            // Č and š in code page 852.
+            Assert.Contains("Delavec: Urška Čeh", lines);
+            Assert.Contains((byte)0xAC, bytes);
+            Assert.Contains((byte)0xE7, bytes);
+            Assert.Contains("Delavec: Urska Ceh", plainLines);
+            Assert.Contains("St. dobavnice:0902", plainLines);
         }
 
         [Fact]
@@ -143,17 +149,17 @@ namespace EldaRex.Tests
             Assert.Equal(new[]
             {
                 "Izdelal: Eva",
-                "Dnevno porocilo",
+                "Dnevno poročilo",
                 "Za dan:                         06/01/2026",
-                "           Blagajnisko porocilo",
+                "           Blagajniško poročilo",
                 "------------------------------------------",
-                "Stanje ob zacetku                   100.00",
-                "Gotovina iz racunov (3)             160.50",
+                "Stanje ob začetku                   100.00",
+                "Gotovina iz računov (3)             160.50",
                 "Dvig gotovine (1)                   -10.00",
                 "------------------------------------------",
                 "Stanje ob koncu                     250.50",
                 "",
-                "          Po placilnih sredstvih",
+                "          Po plačilnih sredstvih",
                 "------------------------------------------",
                 "Cash (3)                            160.50",
                 "Card (2)                             39.50",
@@ -166,8 +172,8 @@ namespace EldaRex.Tests
                 "Storitve(2)                          20.00",
                 "------------------------------------------",
                 "",
-                "          Racuni od 0012 do 0017",
-                "Racun                 Popust        Skupaj",
+                "          Računi od 0012 do 0017",
+                "Račun                 Popust        Skupaj",
                 "------------------------------------------",
                 "0017                    0.00         50.00",
                 "0012                    1.50        150.00",
@@ -189,14 +195,14 @@ namespace EldaRex.Tests
 
             Assert.Equal(new[]
             {
-                "Blagajniski listek",
+                "Blagajniški listek",
                 "B-77",
-                "Datum: 07/08/2026               Cas: 16:45",
+                "Datum: 07/08/2026               Čas: 16:45",
                 "------------------------------------------",
                 "",
                 "Polog gotovine",
                 "------------------------------------------",
-                "Za placilo                      EUR 300.00",
+                "Za plačilo                      EUR 300.00",
                 "",
                 "Cashier: Luka",
                 "", "", "", ""
