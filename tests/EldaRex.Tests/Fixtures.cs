@@ -179,20 +179,37 @@ namespace EldaRex.Tests
         }
 
         /// <summary>
+        /// A canteen invoice paid from card credit, with a completed cold-meal reservation and an
+        /// added one.
+        /// </summary>
+        public static QuabenixInvoice Canteen()
+        {
+            return new QuabenixInvoice
+            {
+                Number = "0902", InvDate = new DateTime(2026, 5, 6, 11, 0, 0), Taxed = false,
+                Items = new List<PrintInvoiceItem> { new QuabenixInvoiceItem { ProductName = "Lunch menu", Quantity = 1, Unit = "por", Price = 5.50m, PriceSum = 5.50m } },
+                Total = 5.50m, PaymentTypeName = "Card credit",
+                ClientID = 9, Heading = "Canteen", ClientName = "Ivan Horvat", CardNumber = "C-4711", CreditBefor = 20.00m, CreditAfter = 14.50m,
+                CompletedReservation = new QuabenixReservation { Id = 31, ForDay = new DateTime(2026, 5, 6), SelectedTime = "11:00", SelectedMeal = 5 },
+                AddedReservation = new QuabenixReservation { Id = 32, ForDay = new DateTime(2026, 5, 7), SelectedTime = "12:00", SelectedMeal = 2 }
+            };
+        }
+
+        /// <summary>
         /// Prints an end-of-day report of two cash movements, two payment types, products and
         /// services, invoices 17 and 12, and one tax rate.
         /// </summary>
         public static bool PrintDayReport(FentetorPrinter printer)
         {
-                var diary = new BillDiary
-                {
-                    RegisterAtStart = 100.00m, RegisterAtEnd = 250.50m,
-                    Bills = new List<BillsSummary> { new BillsSummary { BillType = 1, Quantity = 3, Total = 160.50m }, new BillsSummary { BillType = 3, Quantity = 1, Total = -10.00m } }
-                };
-                var byPayments = new BillDiary { Bills = new List<BillsSummary> { new BillsSummary { Name = "Cash", Quantity = 3, Total = 160.50m }, new BillsSummary { Name = "Card", Quantity = 2, Total = 39.50m } } };
-                var turnOver = new TurnOverForDay { Date = new DateTime(2026, 6, 1), Turnover = new List<InvoicedSummary> { new InvoicedSummary { IsService = false, Quantity = 7, Sum = 180.00m }, new InvoicedSummary { IsService = true, Quantity = 2, Sum = 20.00m } } };
-                var invoices = new List<PosInvSummary> { new PosInvSummary { ClientInvoiceID = 17, Total = 50.00m }, new PosInvSummary { ClientInvoiceID = 12, Discount = 1.50m, Total = 150.00m } };
-                var taxes = new TaxSummary { DDV1 = 22, Base1 = 163.93m, Ddv1Sum = 36.07m };
+            var diary = new BillDiary
+            {
+                RegisterAtStart = 100.00m, RegisterAtEnd = 250.50m,
+                Bills = new List<BillsSummary> { new BillsSummary { BillType = 1, Quantity = 3, Total = 160.50m }, new BillsSummary { BillType = 3, Quantity = 1, Total = -10.00m } }
+            };
+            var byPayments = new BillDiary { Bills = new List<BillsSummary> { new BillsSummary { Name = "Cash", Quantity = 3, Total = 160.50m }, new BillsSummary { Name = "Card", Quantity = 2, Total = 39.50m } } };
+            var turnOver = new TurnOverForDay { Date = new DateTime(2026, 6, 1), Turnover = new List<InvoicedSummary> { new InvoicedSummary { IsService = false, Quantity = 7, Sum = 180.00m }, new InvoicedSummary { IsService = true, Quantity = 2, Sum = 20.00m } } };
+            var invoices = new List<PosInvSummary> { new PosInvSummary { ClientInvoiceID = 17, Total = 50.00m }, new PosInvSummary { ClientInvoiceID = 12, Discount = 1.50m, Total = 150.00m } };
+            var taxes = new TaxSummary { DDV1 = 22, Base1 = 163.93m, Ddv1Sum = 36.07m };
             return printer.PrintDayReport(diary, turnOver, byPayments, invoices, taxes, "Eva");
         }
 

@@ -91,14 +91,8 @@ namespace EldaRex.Tests
         [Fact]
         public void CanteenInvoiceKeepsSlovenianLettersOnlyWithSupportAndLabelsCreditAndColdMeal()
         {
-            var inv = new QuabenixInvoice
-            {
-                Number = "0902", InvDate = new DateTime(2026, 5, 6, 11, 0, 0), Taxed = false,
-                Items = new List<PrintInvoiceItem> { new QuabenixInvoiceItem { ProductName = "Lunch menu", Quantity = 1, Unit = "por", Price = 5.50m, PriceSum = 5.50m } },
-                Total = 5.50m, PaymentTypeName = "Card credit",
-                ClientID = 9, Heading = "Canteen", ClientName = "Urška Čeh", CardNumber = "C-4711", CreditBefor = 20.00m, CreditAfter = 14.50m,
-                CompletedReservation = new QuabenixReservation { Id = 31, ForDay = new DateTime(2026, 5, 6), SelectedTime = "11:00", SelectedMeal = 5 }
-            };
+            var inv = Fixtures.Canteen();
+            inv.ClientName = "Urška Čeh";
             var plain = Fixtures.PosSettings();
             plain.SlovenianCharSupport = false;
 
