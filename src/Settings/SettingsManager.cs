@@ -46,10 +46,10 @@ namespace EldaRex.Settings
             try
             {
                 _log.Debug("Loading Serial settings from " + s);
-                // LoadFromFile returns null on error, so this can set null and still return true.
+                // LoadFromFile returns null on error, which leaves the settings null and returns false.
                 SerialPrinterSettings = SettingsIO.LoadFromFile(new SerialPrinterSettings(), s)
                     as SerialPrinterSettings;
-                return true;
+                return SerialPrinterSettings != null;
             }
             catch (Exception ex)
             {
@@ -64,7 +64,7 @@ namespace EldaRex.Settings
             {
                 _log.Debug("Loading Pos settings from " + s);
                 PosPrinterSettings = SettingsIO.LoadFromFile(new PosPrinterSettings(), s) as PosPrinterSettings;
-                return true;
+                return PosPrinterSettings != null;
             }
             catch (Exception ex)
             {
@@ -97,7 +97,7 @@ namespace EldaRex.Settings
             try
             {
                 DataContractJsonSerializer ser = new DataContractJsonSerializer(obj.GetType());
-                using (FileStream fileStream = new FileStream(file, FileMode.Open))
+                using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
                 {
                     using (MemoryStream ms = new MemoryStream())
                     {

@@ -33,6 +33,24 @@ namespace EldaRex.Tests
         }
 
         [Fact]
+        public void ReadOnlySettingsFilesAreLoaded()
+        {
+            var posPath = Path.GetTempFileName();
+            Assert.True(Settings.SettingsManager.SavePrinterSettings(Fixtures.PosSettings("Read_Only"), posPath));
+            File.SetAttributes(posPath, FileAttributes.ReadOnly);
+            // Root writes to files without write permission; the immutable flag stops it too.
+            Fixtures.Run("chattr", "+i " + posPath);
+            try
+            {
+                Assert.Equal("Read_Only", new Settings.SettingsManager(posPath, "/nonexistent/serial.json").PosPrinterSettings?.PrinterName);
+            }
+            finally
+            {
+                Fixtures.Run("chattr", "-i " + posPath);
+            }
+        }
+
+        [Fact]
         public void PrintingWithASettingsFileThatDoesNotExistReturnsFalse()
         {
             var serialPath = Path.GetTempFileName();
