@@ -157,15 +157,15 @@ namespace EldaRex.Line
         }
 
         /// <summary>
-        /// Min and Max throw InvalidOperationException on an empty _inv, and _inv is not
-        /// null-checked, so this section needs at least one invoice.
+        /// Min and Max go through int? so an empty _inv prints 0000 to 0000; _inv is not
+        /// null-checked.
         /// </summary>
         private void PrintInvoices(IPrintLines port)
         {
             LinePrintHelper.GoToNextLine(port);
             LinePrintHelper.PrintLineAligned(port,
-                                             Localize.InvoicesIncuded + _inv.Min(x => x.ClientInvoiceID).ToString("0000") + Localize.To +
-                                             _inv.Max(x => x.ClientInvoiceID).ToString("0000"), _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Center);
+                                             Localize.InvoicesIncuded + (_inv.Min(x => (int?) x.ClientInvoiceID) ?? 0).ToString("0000") + Localize.To +
+                                             (_inv.Max(x => (int?) x.ClientInvoiceID) ?? 0).ToString("0000"), _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Center);
 
             string s1 = Localize.InvoiceNum;
             string s2 = Localize.Discount;

@@ -183,6 +183,15 @@ namespace EldaRex.Tests
         }
 
         [Fact]
+        public void EndOfDayReportOfADayWithoutInvoicesArrivesWhole()
+        {
+            var lines = LinesBeforeCut(Print(p => p.PrintDayReport(new BillDiary(), new TurnOverForDay(), new BillDiary(),
+                new List<PosInvSummary>(), null, "Eva")));
+
+            Assert.Contains("          Računi od 0000 do 0000", lines);
+        }
+
+        [Fact]
         public void CashRegisterBillArrivesWithItsKindAndAmount()
         {
             var lines = LinesBeforeCut(Print(p => p.CashRegisterPrint(Fixtures.Bill())));
