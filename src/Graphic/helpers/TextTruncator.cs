@@ -19,8 +19,8 @@ namespace EldaRex.Graphic.helpers
         #region Properties
 
         /// <summary>
-        /// Character widths are cached per font name and built up lazily. The cache is never
-        /// cleared, so every character measured stays in memory.
+        /// Character widths are cached per font name, size and style and built up lazily. The
+        /// cache is never cleared, so every character measured stays in memory.
         /// </summary>
         private static Dictionary<string, Dictionary<Char, float>> _fontDict;
         private static Dictionary<string, Dictionary<Char, float>> FontDict
@@ -89,11 +89,12 @@ namespace EldaRex.Graphic.helpers
             if (String.IsNullOrEmpty(text)) return text;
             if (textMaxWidth < 1 || String.IsNullOrEmpty(fontName) || fontSizeInPixels < 1) { throw new ArgumentException(); }
 
-            // Widths are looked up by font name alone. Size and boldness are not part of the key.
-            if (!FontDict.TryGetValue(fontName, out Dictionary<Char, float> charDict))
+            // Widths are looked up by font name, size and boldness.
+            var fontKey = fontName + "|" + fontSizeInPixels + "|" + isFontBold;
+            if (!FontDict.TryGetValue(fontKey, out Dictionary<Char, float> charDict))
             {
-                FontDict.Add(fontName, new Dictionary<char, float>());
-                charDict = FontDict[fontName];
+                FontDict.Add(fontKey, new Dictionary<char, float>());
+                charDict = FontDict[fontKey];
             }
 
             using (var font = new Font(fontName, fontSizeInPixels, isFontBold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel))
@@ -105,21 +106,21 @@ namespace EldaRex.Graphic.helpers
                 float length = 0;
                 Int32 end = 0;
 
-                // With 10 px characters, 3 px dots and a width of 50: end reaches 3 at i=3
-                // (40+9<=50). The loop overflows at i=5 (60>50) and returns the first 3
+                // With 10 px characters, 3 px dots and a width of 50: end reaches 4 at i=3
+                // (40+9<=50). The loop overflows at i=5 (60>50) and returns the first 4
                 // characters.
                 for (var i = 0; i < text_length; i++)
                 {
                     length += GetCharWidth(text[i], font, charDict, ev);
                     if (length > textMaxWidth)
                     {
-                        // Cuts before index end, so the character whose width still left room for
-                        // the dots is dropped too.
+                        // Keeps the first end characters, the most that still leave room for the
+                        // dots.
                         return text.Substring(0, end);
                     }
                     if (length + lenDots <= textMaxWidth)
                     {
-                        end = i;
+                        end = i + 1;
                     }
                 }
                 // The whole text fits, so it is returned as given.
@@ -142,10 +143,11 @@ namespace EldaRex.Graphic.helpers
             if (String.IsNullOrEmpty(text)) return text;
             if (textMaxWidth < 1 || String.IsNullOrEmpty(fontName) || fontSizeInPixels < 1) { throw new ArgumentException(); }
 
-            if (!FontDict.TryGetValue(fontName, out Dictionary<Char, float> charDict))
+            var fontKey = fontName + "|" + fontSizeInPixels + "|" + isFontBold;
+            if (!FontDict.TryGetValue(fontKey, out Dictionary<Char, float> charDict))
             {
-                FontDict.Add(fontName, new Dictionary<char, float>());
-                charDict = FontDict[fontName];
+                FontDict.Add(fontKey, new Dictionary<char, float>());
+                charDict = FontDict[fontKey];
             }
 
             using (var font = new Font(fontName, fontSizeInPixels, isFontBold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel))
@@ -157,7 +159,7 @@ namespace EldaRex.Graphic.helpers
                 float length = 0;
                 Int32 end = 0;
 
-                // Same numbers as above: 10 px characters, 3 px dots, width 50. The result is 3
+                // Same numbers as above: 10 px characters, 3 px dots, width 50. The result is 4
                 // characters plus "...".
                 for (var i = 0; i < text_length; i++)
                 {
@@ -169,7 +171,7 @@ namespace EldaRex.Graphic.helpers
                     }
                     if (length + lenDots <= textMaxWidth)
                     {
-                        end = i;
+                        end = i + 1;
                     }
                 }
                 return text;
@@ -203,10 +205,11 @@ namespace EldaRex.Graphic.helpers
             if (String.IsNullOrEmpty(text)) return text;
             if (textMaxWidth < 1 || String.IsNullOrEmpty(fontName) || fontSizeInPixels < 1) { throw new ArgumentException(); }
 
-            if (!FontDict.TryGetValue(fontName, out Dictionary<Char, float> charDict))
+            var fontKey = fontName + "|" + fontSizeInPixels + "|" + isFontBold;
+            if (!FontDict.TryGetValue(fontKey, out Dictionary<Char, float> charDict))
             {
-                FontDict.Add(fontName, new Dictionary<char, float>());
-                charDict = FontDict[fontName];
+                FontDict.Add(fontKey, new Dictionary<char, float>());
+                charDict = FontDict[fontKey];
             }
 
 
@@ -217,19 +220,18 @@ namespace EldaRex.Graphic.helpers
                 Int32 end = 0;
 
                 // No ellipsis room is reserved here. With 10 px characters and a width of 50, end
-                // is 4 when i=5 overflows, so 3 characters are kept.
+                // is 5 when i=5 overflows, so 5 characters are kept.
                 for (var i = 0; i < textLength; i++)
                 {
                     length += GetCharWidthNoEv(text[i], font, charDict);
                     if (length > textMaxWidth)
                     {
-                        // Math.Max keeps the length at zero or above when the very first character
-                        // already overflows (end is 0).
-                        return text.Substring(0, Math.Max(0, end - 1));
+                        // end is 0 when the very first character already overflows.
+                        return text.Substring(0, end);
                     }
                     if (length <= textMaxWidth)
                     {
-                        end = i;
+                        end = i + 1;
                     }
                 }
 
@@ -241,7 +243,7 @@ namespace EldaRex.Graphic.helpers
 
         /// <summary>
         /// Measures a single character on the page's Graphics on a cache miss and stores the
-        /// result. Later calls reuse the cached value for that font name.
+        /// result. Later calls reuse the cached value for that font.
         /// </summary>
         private static float GetCharWidth(char c, Font f, Dictionary<Char, float> d, PrintPageEventArgs ev)
         {
@@ -291,14 +293,15 @@ namespace EldaRex.Graphic.helpers
         #region Public Methods
 
         /// <summary>
-        /// Looks up or creates the cache for f.Name, then measures on the internal bitmap.
+        /// Looks up or creates the cache for the font, then measures on the internal bitmap.
         /// </summary>
         public static float GetCharWidth(char c, Font f)
         {
-            if (!FontDict.TryGetValue(f.Name, out Dictionary<Char, float> charDict))
+            var fontKey = f.Name + "|" + f.Size + "|" + f.Style + "|" + f.Unit;
+            if (!FontDict.TryGetValue(fontKey, out Dictionary<Char, float> charDict))
             {
-                FontDict.Add(f.Name, new Dictionary<char, float>());
-                charDict = FontDict[f.Name];
+                FontDict.Add(fontKey, new Dictionary<char, float>());
+                charDict = FontDict[fontKey];
             }
 
             return GetCharWidthNoEv(c, f, charDict);
@@ -310,10 +313,11 @@ namespace EldaRex.Graphic.helpers
         /// </summary>
         public static float TextSize(string text, Font f)
         {
-            if (!FontDict.TryGetValue(f.Name, out Dictionary<Char, float> charDict))
+            var fontKey = f.Name + "|" + f.Size + "|" + f.Style + "|" + f.Unit;
+            if (!FontDict.TryGetValue(fontKey, out Dictionary<Char, float> charDict))
             {
-                FontDict.Add(f.Name, new Dictionary<char, float>());
-                charDict = FontDict[f.Name];
+                FontDict.Add(fontKey, new Dictionary<char, float>());
+                charDict = FontDict[fontKey];
             }
             var textLength = text.Length;
             float length = 0;
