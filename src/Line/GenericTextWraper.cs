@@ -43,6 +43,7 @@ namespace EldaRex.Line
             catch (Exception ex)
             {
                 Log.Error("Error GenericTextWraper - GenericTextWraper ", ex);
+                _defaultFont.Dispose();
                 throw;
             }
         }

@@ -26,7 +26,7 @@ namespace EldaRex.Graphic.helpers
                 }
                 else
                 {
-                    if (fontChanger == 2)
+                    if (fontChanger++ == 2)
                         pParams.YPos += 2;
                     pParams.UseNormalFont();
                     PosPrinterHelpers.PrintTextAlign(ref pParams, h, (PrintAlign) printerSet.Header.Alingment, true);

@@ -106,11 +106,14 @@ namespace EldaRex.Graphic.helpers {
 		}
 
 		/// <summary>
-		/// Only the normal font is released here.
+		/// Releases all four fonts.
 		/// </summary>
 		protected virtual void Dispose(bool disposing) {
 			if(disposing) {
 				if(_printFont != null) _printFont.Dispose();
+				if(SmallFont != null) SmallFont.Dispose();
+				if(TotalFont != null) TotalFont.Dispose();
+				if(InvoiceNumberFont != null) InvoiceNumberFont.Dispose();
 			}
 		}
 	}
