@@ -76,12 +76,12 @@ namespace EldaRex.Graphic
                 PosBasics.PrintHeader(printerSet, ref _printParms, true);
                 _printParms.YPos += 5;
 
-                // StaffPrintLoc 1 prints only the prefix above the body. Loc -1 prints prefix and
-                // name below the total, so the name is never shown at the top.
+                // StaffPrintLoc 1 prints prefix and name on their own line above the body. Loc -1
+                // prints them below the total.
                 if (printerSet.StaffPrint && printerSet.StaffPrintLoc == 1)
                 {
-                    PosPrinterHelpers.PrintTextAlign(ref _printParms, printerSet.StaffPrefix, (PrintAlign) printerSet.StaffPrintAlign,
-                                                     false);
+                    PosPrinterHelpers.PrintTextAlign(ref _printParms, printerSet.StaffPrefix + " " + _bill.StaffName, (PrintAlign) printerSet.StaffPrintAlign,
+                                                     true);
                     _printParms.YPos += 5;
                 }
 

@@ -42,16 +42,15 @@ namespace EldaRex.Graphic
                 _printParms.GoToNextLine();
                 if (printerSet.StaffPrint && printerSet.StaffPrintLoc == 1)
                 {
-                    PosPrinterHelpers.PrintTextAlign(ref _printParms, printerSet.StaffPrefix,
-                                                     (PrintAlign) printerSet.StaffPrintAlign, false);
+                    PosPrinterHelpers.PrintTextAlign(ref _printParms, printerSet.StaffPrefix + " " + _inv.StaffName,
+                                                     (PrintAlign) printerSet.StaffPrintAlign, true);
                     _printParms.YPos += 5;
                 }
 
                 PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.PosInvoiceReturnNumber + _inv.Number,
                                                  PrintAlign.Left, true);
-                // The source-number line prints _inv.Number, the same value as the line above it.
                 PosPrinterHelpers.PrintTextAlign(ref _printParms,
-                                                 Localize.PosInvoiceReturnSourceNumber + _inv.Number,
+                                                 Localize.PosInvoiceReturnSourceNumber + _inv.SourceNumber,
                                                  PrintAlign.Left, true);
 
                 _printParms.YPos += 5;

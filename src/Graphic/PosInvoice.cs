@@ -70,13 +70,11 @@ namespace EldaRex.Graphic
 
                 _printParms.GoToNextLine();
 
-                // StaffPrintLoc 1 places the staff prefix near the top; -1 places prefix and name
-                // near the bottom. Other values print neither.
+                // StaffPrintLoc 1 places prefix and name on their own line near the top; -1 places
+                // them near the bottom. Other values print neither.
                 if (printerSet.StaffPrint && printerSet.StaffPrintLoc == 1)
                 {
-                    // The false argument keeps the cursor on the same line, so the next text
-                    // shares this line and the explicit YPos step moves on.
-                    PosPrinterHelpers.PrintTextAlign(ref _printParms, printerSet.StaffPrefix, (PrintAlign)printerSet.StaffPrintAlign, false);
+                    PosPrinterHelpers.PrintTextAlign(ref _printParms, printerSet.StaffPrefix + " " + _inv.StaffName, (PrintAlign)printerSet.StaffPrintAlign);
                     _printParms.YPos += 5;
                 }
 
@@ -322,9 +320,9 @@ namespace EldaRex.Graphic
                     var qrWriter = new BarcodeWriter();
                     qrWriter.Format = BarcodeFormat.QR_CODE;
                     var writer = qrWriter;
-                    Image img = writer.Write(eTaxInv.QR);
-                    var bitmap = new Bitmap(img);
-                    PosPrinterHelpers.Draw(ref _printParms, bitmap);
+                    using (Image img = writer.Write(eTaxInv.QR))
+                    using (var bitmap = new Bitmap(img))
+                        PosPrinterHelpers.Draw(ref _printParms, bitmap);
                 }
 
 

@@ -137,9 +137,13 @@ namespace PrinterDTO2
         public int Year { get; set; }
     }
 
+    /// <summary>
+    /// Return of goods from the invoice numbered SourceNumber.
+    /// </summary>
     public class PrintInvoiceReturn
     {
         public string Number { get; set; }
+        public string SourceNumber { get; set; }
         public DateTime InvReturnDate { get; set; }
         public List<PrintInvoiceReturnItem> Items { get; set; } = new List<PrintInvoiceReturnItem>();
         public bool Taxed { get; set; }

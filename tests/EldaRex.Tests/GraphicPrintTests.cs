@@ -174,7 +174,7 @@ namespace EldaRex.Tests
         {
             var ret = new PrintInvoiceReturn
             {
-                Number = "R-5", InvReturnDate = new DateTime(2026, 8, 9, 10, 15, 0), Taxed = true,
+                Number = "R-5", SourceNumber = "0815", InvReturnDate = new DateTime(2026, 8, 9, 10, 15, 0), Taxed = true,
                 Items = new List<PrintInvoiceReturnItem> { new Pos2InvoiceReturnItem { ProductName = "Coffee beans", Quantity = -1, Unit = "pkg", PriceSum = -10.00m, Ddv = 22 } },
                 Taxes = new Taxes { DDV1 = 22, Base1 = -10.00m, Ddv1Sum = -2.20m },
                 Total = -12.20m, PaymentTypeName = "Cash", StaffName = "Eva"
@@ -183,8 +183,28 @@ namespace EldaRex.Tests
 
             var text = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.PrintInvoiceReturn(ret)));
 
-            AssertInOrder(text, "Shop Ena", "R-5", "08/09/2026", "10:15", "-1 pkg", "Coffee beans", "EUR 12.20-",
+            AssertInOrder(text, "Shop Ena", "R-5", "0815", "08/09/2026", "10:15", "-1 pkg", "Coffee beans", "EUR 12.20-",
                 "Skupaj vrnjeno", "EUR -12.20", "Stopnja", "22.00%", "10.00", "2.20", "12.20", "Cash", "Cashier: Eva", "Thank you");
+        }
+
+        [Fact]
+        public void StaffAtTheTopShowsPrefixAndNameOnTheirOwnLineAboveTheNumber()
+        {
+            var pos = Fixtures.PosSettings();
+            pos.StaffPrintLoc = 1;
+            var printer = Fixtures.Printer(pos, Fixtures.SerialSettings());
+            var ret = new PrintInvoiceReturn { Number = "R-7", PaymentTypeName = "Cash", StaffName = "Eva" };
+
+            var bill = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.CashRegisterPrint(Fixtures.Bill())));
+            var invoice = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.PrintInvoice(Fixtures.Invoice())));
+            var returned = Fixtures.PdfText(Fixtures.PrintToPdf(() => printer.PrintInvoiceReturn(ret)));
+
+            AssertInOrder(bill, "Cashier: Luka", "B-77");
+            AssertInOrder(invoice, "Cashier: Ana Novak", "0815");
+            AssertInOrder(returned, "Cashier: Eva", "R-7");
+            Assert.Equal("Cashier: Luka", LineWith(bill, "Cashier").Trim());
+            Assert.Equal("Cashier: Ana Novak", LineWith(invoice, "Cashier").Trim());
+            Assert.Equal("Cashier: Eva", LineWith(returned, "Cashier").Trim());
         }
 
         [Fact]
