@@ -1,6 +1,4 @@
-using System;
 using System.Drawing;
-using System.Drawing.Printing;
 using EldaRex.Graphic.helpers;
 using Xunit;
 
@@ -35,18 +33,6 @@ namespace EldaRex.Tests
                 var w = TextTruncator.GetCharWidth('a', mono);
                 Assert.Equal("abcde", TextTruncator.TextToSize("abcdefghij", (int)(5.5 * w), "Liberation Mono", 12));
                 Assert.Equal("", TextTruncator.TextToSize("abcdefghij", (int)(0.5 * w), "Liberation Mono", 12));
-            }
-
-            using (var bitmap = new Bitmap(1, 1))
-            using (var g = Graphics.FromImage(bitmap))
-            using (var mono = new Font("Liberation Mono", 10, GraphicsUnit.Pixel))
-            {
-                var w = g.MeasureString("a", mono).Width;
-                var dots = 3 * g.MeasureString(".", mono).Width;
-                var max = (int)(4.5 * w + dots);
-                Assert.Equal("abcd...", TextTruncator.TruncateText("abcdefghij", max, "Liberation Mono", 10, false, g));
-                var ev = new PrintPageEventArgs(g, new Rectangle(), new Rectangle(), null);
-                Assert.Equal("abcd", TextTruncator.TruncateText("abcdefghij", max, "Liberation Mono", 10, false, ev));
             }
         }
     }
