@@ -157,8 +157,7 @@ namespace EldaRex.Graphic
                     }
                     else
                     {
-                        string zs = Localize.NoDDVStatment;
-                        PosPrinterHelpers.PrintTextLine(ref _printParms, zs, true);
+                        PosPrinterHelpers.PrintTextLine(ref _printParms, Localize.NoDDVStatment, true);
                         _printParms.YPos += 3;
 
                     }
@@ -192,9 +191,8 @@ namespace EldaRex.Graphic
                     {
                         var splited = TextTruncator.SplitIntoLines(_inv.Comment, printerSet.PrintWidth,
                                                                    _printParms.PrintFont);
-                        foreach (var l in splited)
+                        foreach (var line in splited)
                         {
-                            var line = l;
                             if (string.IsNullOrEmpty(line))
                             {
                                 break;

@@ -10,8 +10,6 @@ using ZXing.QrCode;
 
 namespace EldaRex.Graphic
 {
-    using Log = NLog.LogManager;
-
     /// <summary>
     /// Draws one sales invoice onto a Graphics surface top to bottom; every step advances the
     /// shared vertical position in _printParms, so the order of the blocks below is the order they
@@ -58,10 +56,9 @@ namespace EldaRex.Graphic
                 var b2BInvoice = _inv as PrinterDTO2.PrintB2BInvoice;
                 if (b2BInvoice != null)
                 {
-                    var b2bInv = b2BInvoice;
-                    PosPrinterHelpers.PrintTextAlign(ref _printParms, b2bInv.FirmName, (PrintAlign)printerSet.Header.Alingment);
-                    PosPrinterHelpers.PrintTextAlign(ref _printParms, b2bInv.FirmAddress, (PrintAlign)printerSet.Header.Alingment);
-                    PosPrinterHelpers.PrintTextAlign(ref _printParms, b2bInv.FirmVatNumber, (PrintAlign)printerSet.Header.Alingment);
+                    PosPrinterHelpers.PrintTextAlign(ref _printParms, b2BInvoice.FirmName, (PrintAlign)printerSet.Header.Alingment);
+                    PosPrinterHelpers.PrintTextAlign(ref _printParms, b2BInvoice.FirmAddress, (PrintAlign)printerSet.Header.Alingment);
+                    PosPrinterHelpers.PrintTextAlign(ref _printParms, b2BInvoice.FirmVatNumber, (PrintAlign)printerSet.Header.Alingment);
 
                     _printParms.YPos += 3;
                 }
@@ -212,23 +209,22 @@ namespace EldaRex.Graphic
                 var daltatiaInvoice = _inv as PrinterDTO2.DaltatiaInvoice;
                 if (daltatiaInvoice != null)
                 {
-                    PrinterDTO2.DaltatiaInvoice inv = daltatiaInvoice;
                     // Loyalty details appear only for client IDs above 1; ID 1 is treated
                     // elsewhere in this file as no particular client.
-                    if (inv.Bonuses.ClientID > 1)
+                    if (daltatiaInvoice.Bonuses.ClientID > 1)
                     {
-                        PosPrinterHelpers.PrintTextAlign(ref _printParms, inv.Bonuses.Heading, PrintAlign.Center);
+                        PosPrinterHelpers.PrintTextAlign(ref _printParms, daltatiaInvoice.Bonuses.Heading, PrintAlign.Center);
                         _printParms.YPos += 3;
                         PosPrinterHelpers.DrawLine(ref _printParms);
                         _printParms.YPos += 2;
-                        PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.DaltatiaMember + inv.Bonuses.ClientName, PrintAlign.Left, true);
+                        PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.DaltatiaMember + daltatiaInvoice.Bonuses.ClientName, PrintAlign.Left, true);
                         PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.PointsBefore, PrintAlign.Left, false);
-                        PosPrinterHelpers.PrintTextAlign(ref _printParms, inv.Bonuses.PointsBefore.ToString("N0"), PrintAlign.Right);
+                        PosPrinterHelpers.PrintTextAlign(ref _printParms, daltatiaInvoice.Bonuses.PointsBefore.ToString("N0"), PrintAlign.Right);
                         PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.PointsAfter, PrintAlign.Left, false);
-                        PosPrinterHelpers.PrintTextAlign(ref _printParms, inv.Bonuses.PointsAfter.ToString("N0"), PrintAlign.Right);
+                        PosPrinterHelpers.PrintTextAlign(ref _printParms, daltatiaInvoice.Bonuses.PointsAfter.ToString("N0"), PrintAlign.Right);
 
                         _printParms.YPos += 3;
-                        foreach (string bonusLine in inv.Bonuses.BonusLines)
+                        foreach (string bonusLine in daltatiaInvoice.Bonuses.BonusLines)
                         {
                             PosPrinterHelpers.PrintTextAlign(ref _printParms, bonusLine, PrintAlign.Left);
                         }
@@ -238,35 +234,34 @@ namespace EldaRex.Graphic
                 var quabenixInvoice = _inv as PrinterDTO2.QuabenixInvoice;
                 if (quabenixInvoice != null)
                 {
-                    PrinterDTO2.QuabenixInvoice inv = quabenixInvoice;
                     // Canteen worker, card, credit and reservation details likewise need a client
                     // ID above 1.
-                    if (inv.ClientID > 1)
+                    if (quabenixInvoice.ClientID > 1)
                     {
-                        PosPrinterHelpers.PrintTextAlign(ref _printParms, inv.Heading, PrintAlign.Center);
+                        PosPrinterHelpers.PrintTextAlign(ref _printParms, quabenixInvoice.Heading, PrintAlign.Center);
                         _printParms.YPos += 3;
                         PosPrinterHelpers.DrawLine(ref _printParms);
                         _printParms.YPos += 2;
-                        PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.QuabenixWorker + inv.ClientName, PrintAlign.Left, true);
-                        PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.CardNumber + inv.CardNumber, PrintAlign.Left, true);
+                        PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.QuabenixWorker + quabenixInvoice.ClientName, PrintAlign.Left, true);
+                        PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.CardNumber + quabenixInvoice.CardNumber, PrintAlign.Left, true);
                         PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.CreditBefore, PrintAlign.Left, false);
-                        PosPrinterHelpers.PrintTextAlign(ref _printParms, inv.CreditBefor.ToString("C2"), PrintAlign.Right);
+                        PosPrinterHelpers.PrintTextAlign(ref _printParms, quabenixInvoice.CreditBefor.ToString("C2"), PrintAlign.Right);
                         PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.CreditAfter, PrintAlign.Left, false);
-                        PosPrinterHelpers.PrintTextAlign(ref _printParms, inv.CreditAfter.ToString("C2"), PrintAlign.Right);
+                        PosPrinterHelpers.PrintTextAlign(ref _printParms, quabenixInvoice.CreditAfter.ToString("C2"), PrintAlign.Right);
 
-                        if (inv.CompletedReservation != null)
+                        if (quabenixInvoice.CompletedReservation != null)
                         {
-                            PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.QuabenixReservationClosed + inv.CompletedReservation.Id, PrintAlign.Left);
+                            PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.QuabenixReservationClosed + quabenixInvoice.CompletedReservation.Id, PrintAlign.Left);
                             // Meal number 5 is printed as the cold-meal text; any other number is
                             // printed after the meal label.
-                            PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.ForDay + inv.CompletedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift +
-                                inv.CompletedReservation.SelectedTime + " " + (inv.CompletedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + inv.CompletedReservation.SelectedMeal : Localize.QuabenixColdMeal), PrintAlign.Left);
+                            PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.ForDay + quabenixInvoice.CompletedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift +
+                                quabenixInvoice.CompletedReservation.SelectedTime + " " + (quabenixInvoice.CompletedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + quabenixInvoice.CompletedReservation.SelectedMeal : Localize.QuabenixColdMeal), PrintAlign.Left);
                         }
-                        if (inv.AddedReservation != null)
+                        if (quabenixInvoice.AddedReservation != null)
                         {
-                            PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.QuabenixNewReservation + inv.AddedReservation.Id, PrintAlign.Left);
-                            PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.ForDay + inv.AddedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift +
-                                                                           inv.AddedReservation.SelectedTime + " " + (inv.AddedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + inv.AddedReservation.SelectedMeal : Localize.QuabenixColdMeal), PrintAlign.Left);
+                            PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.QuabenixNewReservation + quabenixInvoice.AddedReservation.Id, PrintAlign.Left);
+                            PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.ForDay + quabenixInvoice.AddedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift +
+                                                                           quabenixInvoice.AddedReservation.SelectedTime + " " + (quabenixInvoice.AddedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + quabenixInvoice.AddedReservation.SelectedMeal : Localize.QuabenixColdMeal), PrintAlign.Left);
                         }
 
                         _printParms.YPos += 3;
@@ -296,12 +291,10 @@ namespace EldaRex.Graphic
                     if (TextTruncator.TextSize(_inv.Comment, _printParms.PrintFont) > printerSet.PrintWidth)
                     {
                         var lines = TextTruncator.SplitIntoLines(_inv.Comment, printerSet.PrintWidth, _printParms.PrintFont);
-                        string aCmtLine;
                         foreach (string cmtLine in lines)
                         {
-                            aCmtLine = cmtLine;
-                            if (string.IsNullOrEmpty(aCmtLine)) break;
-                            PosPrinterHelpers.PrintTextAlign(ref _printParms, aCmtLine, PrintAlign.Left);
+                            if (string.IsNullOrEmpty(cmtLine)) break;
+                            PosPrinterHelpers.PrintTextAlign(ref _printParms, cmtLine, PrintAlign.Left);
                         }
                     }
                     else
@@ -319,8 +312,7 @@ namespace EldaRex.Graphic
                     _printParms.UseNormalFont();
                     var qrWriter = new BarcodeWriter();
                     qrWriter.Format = BarcodeFormat.QR_CODE;
-                    var writer = qrWriter;
-                    using (Image img = writer.Write(eTaxInv.QR))
+                    using (Image img = qrWriter.Write(eTaxInv.QR))
                     using (var bitmap = new Bitmap(img))
                         PosPrinterHelpers.Draw(ref _printParms, bitmap);
                 }
@@ -358,9 +350,8 @@ namespace EldaRex.Graphic
                         var lines = TextTruncator.SplitIntoLines(_inv.Client.Name, printerSet.PrintWidth, _printParms.PrintFont);
                         foreach (string firmName in lines)
                         {
-                            string aLine = firmName;
-                            if (string.IsNullOrEmpty(aLine)) break;
-                            PosPrinterHelpers.PrintTextAlign(ref _printParms, aLine, PrintAlign.Left);
+                            if (string.IsNullOrEmpty(firmName)) break;
+                            PosPrinterHelpers.PrintTextAlign(ref _printParms, firmName, PrintAlign.Left);
                         }
                     }
                     else

@@ -24,15 +24,14 @@ namespace EldaRex.Line
 
         public GenericTextWraper(PosPrinterSettings posPrintSettings, Action<IPrintLines> writeReportFunc, SerialPrinterSettings serialSettings)
         {
-            var set = posPrintSettings;
             _writeReportFunc = writeReportFunc;
             _serialSettings = serialSettings;
             // The font is created before printing, because pd_PrintPage draws with it during
             // pd.Print().
-            _defaultFont = new Font(set.FontName, set.FontSize);
+            _defaultFont = new Font(posPrintSettings.FontName, posPrintSettings.FontSize);
             try
             {
-                using (var pd = new PrintDocument { PrinterSettings = { PrinterName = set.PrinterName } })
+                using (var pd = new PrintDocument { PrinterSettings = { PrinterName = posPrintSettings.PrinterName } })
                 {
                     pd.PrintPage += new PrintPageEventHandler(pd_PrintPage);
                     // Print() raises PrintPage before it returns, so the report callback runs

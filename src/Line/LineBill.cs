@@ -6,7 +6,6 @@ using EldaRex.Settings;
 
 namespace EldaRex.Line
 {
-    using Log = NLog.LogManager;
     /// <summary>
     /// Prints a cash-drawer bill as plain text lines to a serial port or a generic text printer,
     /// with the line width in characters.

@@ -73,13 +73,12 @@ namespace EldaRex.Line
                 LinePrintHelper.DrawLine(port, _width, '-', _settingsManager.PosPrinterSettings.SlovenianCharSupport);
                 PrintClient(port);
                 // Company name, address and VAT number are printed only for B2B invoices.
-                var garBill = _inv as PrintB2BInvoice;
-                if (garBill != null)
+                var b2bInvoice = _inv as PrintB2BInvoice;
+                if (b2bInvoice != null)
                 {
-                    var firmData = garBill;
-                    LinePrintHelper.PrintLineAligned(port, firmData.FirmName, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, (PrintAlign)_printerSet.Header.Alingment);
-                    LinePrintHelper.PrintLineAligned(port, firmData.FirmAddress, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, (PrintAlign)_printerSet.Header.Alingment);
-                    LinePrintHelper.PrintLineAligned(port, firmData.FirmVatNumber, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, (PrintAlign)_printerSet.Header.Alingment);
+                    LinePrintHelper.PrintLineAligned(port, b2bInvoice.FirmName, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, (PrintAlign)_printerSet.Header.Alingment);
+                    LinePrintHelper.PrintLineAligned(port, b2bInvoice.FirmAddress, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, (PrintAlign)_printerSet.Header.Alingment);
+                    LinePrintHelper.PrintLineAligned(port, b2bInvoice.FirmVatNumber, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, (PrintAlign)_printerSet.Header.Alingment);
                 }
                 LinePrintHelper.DrawLine(port, _width, '-', _settingsManager.PosPrinterSettings.SlovenianCharSupport);
                 LinePrintHelper.GoToNextLine(port);
@@ -212,64 +211,62 @@ namespace EldaRex.Line
                 }
 
                 LinePrintHelper.PrintLineAligned(port, Localize.PaymentType + _inv.PaymentTypeName, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
-                var daltatiaInv = _inv as DaltatiaInvoice;
-                if (daltatiaInv != null)
+                var daltatiaInvoice = _inv as DaltatiaInvoice;
+                if (daltatiaInvoice != null)
                 {
-                    var mjBonus = daltatiaInv;
                     // The loyalty section is printed only for ClientID values above 1.
-                    if (mjBonus.Bonuses.ClientID > 1)
+                    if (daltatiaInvoice.Bonuses.ClientID > 1)
                     {
                         LinePrintHelper.GoToNextLine(port);
-                        LinePrintHelper.PrintLineAligned(port, mjBonus.Bonuses.Heading, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
+                        LinePrintHelper.PrintLineAligned(port, daltatiaInvoice.Bonuses.Heading, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
                         LinePrintHelper.DrawLine(port, _width, '-', _settingsManager.PosPrinterSettings.SlovenianCharSupport);
-                        LinePrintHelper.PrintLineAligned(port, Localize.DaltatiaMember + mjBonus.Bonuses.ClientName, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
+                        LinePrintHelper.PrintLineAligned(port, Localize.DaltatiaMember + daltatiaInvoice.Bonuses.ClientName, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
                         txtName = Localize.PointsBefore;
-                        txtPrice = mjBonus.Bonuses.PointsBefore.ToString("N0");
+                        txtPrice = daltatiaInvoice.Bonuses.PointsBefore.ToString("N0");
                         LinePrintHelper.PrintLeftAndRight(port, txtName, txtPrice, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport);
                         txtName = Localize.PointsAfter;
-                        txtPrice = mjBonus.Bonuses.PointsAfter.ToString("N0");
+                        txtPrice = daltatiaInvoice.Bonuses.PointsAfter.ToString("N0");
                         LinePrintHelper.PrintLeftAndRight(port, txtName, txtPrice, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport);
-                        foreach (var bLine in mjBonus.Bonuses.BonusLines)
+                        foreach (var bLine in daltatiaInvoice.Bonuses.BonusLines)
                         {
                             LinePrintHelper.PrintLineAligned(port, bLine, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
                             LinePrintHelper.GoToNextLine(port);
                         }
                     }
                 }
-                var livInv = _inv as QuabenixInvoice;
-                if (livInv != null)
+                var quabenixInvoice = _inv as QuabenixInvoice;
+                if (quabenixInvoice != null)
                 {
-                    var livBonus = livInv;
-                    if (livBonus.ClientID > 1)
+                    if (quabenixInvoice.ClientID > 1)
                     {
                         LinePrintHelper.GoToNextLine(port);
-                        LinePrintHelper.PrintLineAligned(port, livBonus.Heading, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
+                        LinePrintHelper.PrintLineAligned(port, quabenixInvoice.Heading, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
                         LinePrintHelper.DrawLine(port, _width, '-', _settingsManager.PosPrinterSettings.SlovenianCharSupport);
-                        LinePrintHelper.PrintLineAligned(port, Localize.QuabenixWorker + livBonus.ClientName, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
-                        LinePrintHelper.PrintLineAligned(port, Localize.CardNumber + livBonus.CardNumber, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
+                        LinePrintHelper.PrintLineAligned(port, Localize.QuabenixWorker + quabenixInvoice.ClientName, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
+                        LinePrintHelper.PrintLineAligned(port, Localize.CardNumber + quabenixInvoice.CardNumber, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
 
                         txtName = Localize.CreditBefore;
                         // Credit is formatted with "C2", so the currency symbol follows the
                         // current culture rather than MoneyFormat.
-                        txtPrice = livBonus.CreditBefor.ToString("C2");
+                        txtPrice = quabenixInvoice.CreditBefor.ToString("C2");
                         LinePrintHelper.PrintLeftAndRight(port, txtName, txtPrice, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport);
                         txtName = Localize.CreditAfter;
-                        txtPrice = livBonus.CreditAfter.ToString("C2");
+                        txtPrice = quabenixInvoice.CreditAfter.ToString("C2");
                         LinePrintHelper.PrintLeftAndRight(port, txtName, txtPrice, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport);
-                        if (livBonus.CompletedReservation != null)
+                        if (quabenixInvoice.CompletedReservation != null)
                         {
-                            LinePrintHelper.PrintLineAligned(port, Localize.QuabenixReservationClosed + livBonus.CompletedReservation.Id, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
+                            LinePrintHelper.PrintLineAligned(port, Localize.QuabenixReservationClosed + quabenixInvoice.CompletedReservation.Id, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
                             // For a completed reservation, meal number 5 prints as the cold meal
                             // label and any other number is printed as it is.
-                            LinePrintHelper.PrintLineAligned(port, Localize.ForDay + livBonus.CompletedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift + livBonus.CompletedReservation.SelectedTime + " " +
-                                                                   (livBonus.CompletedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + livBonus.CompletedReservation.SelectedMeal : Localize.QuabenixColdMeal),
+                            LinePrintHelper.PrintLineAligned(port, Localize.ForDay + quabenixInvoice.CompletedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift + quabenixInvoice.CompletedReservation.SelectedTime + " " +
+                                                                   (quabenixInvoice.CompletedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + quabenixInvoice.CompletedReservation.SelectedMeal : Localize.QuabenixColdMeal),
                                 _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
                         }
-                        if (livBonus.AddedReservation != null)
+                        if (quabenixInvoice.AddedReservation != null)
                         {
-                            LinePrintHelper.PrintLineAligned(port, Localize.QuabenixNewReservation + livBonus.AddedReservation.Id, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
-                            LinePrintHelper.PrintLineAligned(port, Localize.ForDay + livBonus.AddedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift + livBonus.AddedReservation.SelectedTime + " " +
-                                                                   (livBonus.AddedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + livBonus.AddedReservation.SelectedMeal : Localize.QuabenixColdMeal),
+                            LinePrintHelper.PrintLineAligned(port, Localize.QuabenixNewReservation + quabenixInvoice.AddedReservation.Id, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
+                            LinePrintHelper.PrintLineAligned(port, Localize.ForDay + quabenixInvoice.AddedReservation.ForDay.ToShortDateString() + Localize.QuabenixShift + quabenixInvoice.AddedReservation.SelectedTime + " " +
+                                                                   (quabenixInvoice.AddedReservation.SelectedMeal != 5 ? Localize.QuabenixMeal + " " + quabenixInvoice.AddedReservation.SelectedMeal : Localize.QuabenixColdMeal),
                                 _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
                         }
                     }

@@ -98,8 +98,7 @@ namespace EldaRex.Line
 
         public static void DrawLine(IPrintLines port, int width, char c, bool slovenianCharSupport)
         {
-            var s = "";
-            PrintLine(port, s.PadRight(width, c), slovenianCharSupport);
+            PrintLine(port, "".PadRight(width, c), slovenianCharSupport);
         }
 
         /// <summary>
