@@ -96,23 +96,23 @@ namespace EldaRex.Graphic
                     // Item type decides the quantity line: canteen items show quantity with two
                     // decimals, unit and unit price; Pos2 items fall back to the localized
                     // quantity word when the unit is empty; other items always use that word.
-                    var item1 = item as PrinterDTO2.QuabenixInvoiceItem;
-                    if (item1 != null)
+                    var quabenixItem = item as PrinterDTO2.QuabenixInvoiceItem;
+                    if (quabenixItem != null)
                     {
-                        string unit = item1.Unit;
+                        string unit = quabenixItem.Unit;
                         if (printerSet.PrintProductNumbers)
-                            PosPrinterHelpers.PrintTextAlign(ref _printParms, item1.ProductNumber + "(" + item1.Quantity.ToString("N2") + " " + unit + ")" + Localize.CashPerUnit + item1.Price.ToString("C2") + "/" + unit, PrintAlign.Left);
+                            PosPrinterHelpers.PrintTextAlign(ref _printParms, quabenixItem.ProductNumber + "(" + quabenixItem.Quantity.ToString("N2") + " " + unit + ")" + Localize.CashPerUnit + quabenixItem.Price.ToString("C2") + "/" + unit, PrintAlign.Left);
                         else
-                            PosPrinterHelpers.PrintTextAlign(ref _printParms, item1.Quantity.ToString("N2") + " " + unit + "(" + item1.Price.ToString("C2") + "/" + unit + ")", PrintAlign.Left);
+                            PosPrinterHelpers.PrintTextAlign(ref _printParms, quabenixItem.Quantity.ToString("N2") + " " + unit + "(" + quabenixItem.Price.ToString("C2") + "/" + unit + ")", PrintAlign.Left);
                     }
                     else if (item is PrinterDTO2.Pos2InvoiceItem)
                     {
 
-                        var item2 = item as PrinterDTO2.Pos2InvoiceItem;
+                        var pos2Item = item as PrinterDTO2.Pos2InvoiceItem;
                         if (printerSet.PrintProductNumbers)
-                            PosPrinterHelpers.PrintTextLine(ref _printParms, item2.ProductNumber + "(" + item2.Quantity + " " + (string.IsNullOrEmpty(item2.Unit) ? Localize.PosQuantity : item2.Unit) + ")", true);
+                            PosPrinterHelpers.PrintTextLine(ref _printParms, pos2Item.ProductNumber + "(" + pos2Item.Quantity + " " + (string.IsNullOrEmpty(pos2Item.Unit) ? Localize.PosQuantity : pos2Item.Unit) + ")", true);
                         else
-                            PosPrinterHelpers.PrintTextLine(ref _printParms, item2.Quantity + " " + (string.IsNullOrEmpty(item2.Unit) ? Localize.PosQuantity : item2.Unit), true);
+                            PosPrinterHelpers.PrintTextLine(ref _printParms, pos2Item.Quantity + " " + (string.IsNullOrEmpty(pos2Item.Unit) ? Localize.PosQuantity : pos2Item.Unit), true);
                     }
                     else
                     {

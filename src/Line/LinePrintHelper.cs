@@ -55,7 +55,7 @@ namespace EldaRex.Line
                     PrintLine(port, CenterText(str, width), slovenianCharSupport);
                     break;
                 case PrintAlign.Right:
-                    PrintLine(port, CenterTextRight(str, width), slovenianCharSupport);
+                    PrintLine(port, RightAlignText(str, width), slovenianCharSupport);
                     break;
                 default:
                     break;
@@ -66,7 +66,7 @@ namespace EldaRex.Line
         /// Right-aligns by left-padding to width. If str is already width or longer, spaces is zero
         /// or negative, the loop does not run and str is returned unclipped.
         /// </summary>
-        private static string CenterTextRight(string str, int width)
+        private static string RightAlignText(string str, int width)
         {
             StringBuilder sb = new StringBuilder(str);
             var spaces = (width - str.Length);
@@ -162,7 +162,7 @@ namespace EldaRex.Line
                 case PrintAlign.Center:
                     return CenterText(str, width);
                 case PrintAlign.Right:
-                    return CenterTextRight(str, width);
+                    return RightAlignText(str, width);
             }
             // Unreachable for the three defined alignments; any other value yields null, which the
             // caller concatenates as empty.

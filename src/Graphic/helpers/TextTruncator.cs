@@ -10,7 +10,7 @@ namespace EldaRex.Graphic.helpers
     /// This class' role is to give an advanced control on the truncation of the string
     /// for any given settings, the first string of size max of 3 precentage will be returned
     /// 
-    /// The logic behind this is that our Font.MeasureString takes to l0ong, and we need a class that can be fast
+    /// The logic behind this is that our Font.MeasureString takes too long, and we need a class that can be fast
     /// to determine the length of each caracter
     /// 
     /// </summary>
@@ -42,7 +42,7 @@ namespace EldaRex.Graphic.helpers
         /// Created on first use and kept for the life of the process. The TextToSize and TextSize
         /// paths share it.
         /// </summary>
-        private static Graphics GraphicsToM
+        private static Graphics MeasuringGraphics
         {
             get { return _graphics ?? (_graphics = Graphics.FromImage(FakeImage)); }
         }
@@ -102,14 +102,14 @@ namespace EldaRex.Graphic.helpers
                 // Room for the three dots is reserved so the cut point leaves space for them, even
                 // though this overload returns the text without an ellipsis.
                 var lenDots = GetCharWidth('.', font, charDict, ev) * 3;
-                var text_length = text.Length;
+                var textLength = text.Length;
                 float length = 0;
                 Int32 end = 0;
 
                 // With 10 px characters, 3 px dots and a width of 50: end reaches 4 at i=3
                 // (40+9<=50). The loop overflows at i=5 (60>50) and returns the first 4
                 // characters.
-                for (var i = 0; i < text_length; i++)
+                for (var i = 0; i < textLength; i++)
                 {
                     length += GetCharWidth(text[i], font, charDict, ev);
                     if (length > textMaxWidth)
@@ -155,13 +155,13 @@ namespace EldaRex.Graphic.helpers
                 // Three dot widths are reserved so the appended "..." fits in the same width as
                 // the kept text.
                 var lenDots = GetCharWidth('.', font, charDict, ev) * 3;
-                var text_length = text.Length;
+                var textLength = text.Length;
                 float length = 0;
                 Int32 end = 0;
 
                 // Same numbers as above: 10 px characters, 3 px dots, width 50. The result is 4
                 // characters plus "...".
-                for (var i = 0; i < text_length; i++)
+                for (var i = 0; i < textLength; i++)
                 {
                     length += GetCharWidth(text[i], font, charDict, ev);
                     if (length > textMaxWidth)
@@ -249,9 +249,9 @@ namespace EldaRex.Graphic.helpers
         {
             if (!d.TryGetValue(c, out float v))
             {
-                var q = ev.Graphics.MeasureString(c.ToString(), f).Width;
-                d.Add(c, q);
-                return q;
+                var width = ev.Graphics.MeasureString(c.ToString(), f).Width;
+                d.Add(c, width);
+                return width;
             }
             else
                 return v;
@@ -261,9 +261,9 @@ namespace EldaRex.Graphic.helpers
         {
             if (!d.TryGetValue(c, out float v))
             {
-                var q = ev.MeasureString(c.ToString(), f).Width;
-                d.Add(c, q);
-                return q;
+                var width = ev.MeasureString(c.ToString(), f).Width;
+                d.Add(c, width);
+                return width;
             }
             else
                 return v;
@@ -281,9 +281,9 @@ namespace EldaRex.Graphic.helpers
             if (!d.TryGetValue(c, out float v))
             {
                 // 200 is the layout width passed to MeasureString for a single character.
-                var q = GraphicsToM.MeasureString(c.ToString(), f, 200, sf).Width;
-                d.Add(c, q);
-                return q;
+                var width = MeasuringGraphics.MeasureString(c.ToString(), f, 200, sf).Width;
+                d.Add(c, width);
+                return width;
             }
             else
                 return v;
