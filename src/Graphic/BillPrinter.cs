@@ -78,7 +78,7 @@ namespace EldaRex.Graphic
 
                 // StaffPrintLoc 1 prints prefix and name on their own line above the body. Loc -1
                 // prints them below the total.
-                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == 1)
+                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == (int)StaffPrintLocEnum.Begining)
                 {
                     PosPrinterHelpers.PrintTextAlign(ref _printParms, printerSet.StaffPrefix + " " + _bill.StaffName, (PrintAlign) printerSet.StaffPrintAlign,
                                                      true);
@@ -102,7 +102,7 @@ namespace EldaRex.Graphic
                 _printParms.GoToNextLine();
 
                 // The label is truncated to the print width minus 30 units.
-                string billType = TextTruncator.TruncateText(_billTypeOut[(int) _bill.BillTypeID], (int) (_printParms.Width - 30),
+                string billType = TextTruncator.TruncateText(_billTypeOut[_bill.BillTypeID], (int) (_printParms.Width - 30),
                                                              _printParms);
                 PosPrinterHelpers.PrintTextAlign(ref _printParms, billType, PrintAlign.Left, true);
                 PosPrinterHelpers.DrawLine(ref _printParms);
@@ -114,7 +114,7 @@ namespace EldaRex.Graphic
                 PosPrinterHelpers.PrintTextAlign(ref _printParms, total, PrintAlign.Right, true);
                 _printParms.GoToNextLine();
 
-                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == -1)
+                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == (int)StaffPrintLocEnum.End)
                 {
                     total = printerSet.StaffPrefix + " " + _bill.StaffName;
 

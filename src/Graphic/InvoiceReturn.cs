@@ -40,7 +40,7 @@ namespace EldaRex.Graphic
                 PosBasics.PrintHeader(printerSet, ref _printParms);
                 _printParms.GoToNextLine();
                 _printParms.GoToNextLine();
-                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == 1)
+                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == (int)StaffPrintLocEnum.Begining)
                 {
                     PosPrinterHelpers.PrintTextAlign(ref _printParms, printerSet.StaffPrefix + " " + _inv.StaffName,
                                                      (PrintAlign) printerSet.StaffPrintAlign, true);
@@ -166,7 +166,7 @@ namespace EldaRex.Graphic
                 PosPrinterHelpers.PrintTextAlign(ref _printParms, Localize.PaymentType + _inv.PaymentTypeName,
                                                  PrintAlign.Left, true);
 
-                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == -1)
+                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == (int)StaffPrintLocEnum.End)
                 {
                     total = printerSet.StaffPrefix + " " + _inv.StaffName;
 

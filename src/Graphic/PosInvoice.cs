@@ -69,7 +69,7 @@ namespace EldaRex.Graphic
 
                 // StaffPrintLoc 1 places prefix and name on their own line near the top; -1 places
                 // them near the bottom. Other values print neither.
-                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == 1)
+                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == (int)PrinterDTO2.StaffPrintLocEnum.Begining)
                 {
                     PosPrinterHelpers.PrintTextAlign(ref _printParms, printerSet.StaffPrefix + " " + _inv.StaffName, (PrintAlign)printerSet.StaffPrintAlign);
                     _printParms.YPos += 5;
@@ -268,7 +268,7 @@ namespace EldaRex.Graphic
                     }
                 }
 
-                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == -1)
+                if (printerSet.StaffPrint && printerSet.StaffPrintLoc == (int)PrinterDTO2.StaffPrintLocEnum.End)
                 {
                     string text = printerSet.StaffPrefix + " " + _inv.StaffName;
                     // Prefix and name share one line only if they fit the print width; otherwise

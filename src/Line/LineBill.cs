@@ -17,12 +17,12 @@ namespace EldaRex.Line
         private readonly Dictionary<int, string> _billTypeOut =
             new Dictionary<int, string>
             {
-                {1, Localize.CashFromInvoicesEnum},
-                {2, Localize.CashDepositEnum},
-                {3, Localize.CashWithdrawalEnum},
-                {4, Localize.CashReturnEnum},
-                {5, Localize.PresonalWithdrawalEnum},
-                {6, Localize.InvoiceReversalEnum}
+                {(int)BillType.CashFromInvoices, Localize.CashFromInvoicesEnum},
+                {(int)BillType.CashDeposit, Localize.CashDepositEnum},
+                {(int)BillType.CashWithdrawal, Localize.CashWithdrawalEnum},
+                {(int)BillType.CashReturn, Localize.CashReturnEnum},
+                {(int)BillType.PresonalWithdrawal, Localize.PresonalWithdrawalEnum},
+                {(int)BillType.InvoiceReversal, Localize.InvoiceReversalEnum}
             };
 
         private readonly PosPrinterSettings _printerSet;
@@ -85,7 +85,7 @@ namespace EldaRex.Line
 
             PrintHeader(port);
 
-            if (_printerSet.StaffPrint && _printerSet.StaffPrintLoc == 1)
+            if (_printerSet.StaffPrint && _printerSet.StaffPrintLoc == (int)StaffPrintLocEnum.Begining)
             {
                 LinePrintHelper.PrintLineAligned(port, _printerSet.StaffPrefix + _bill.StaffName, _width,
                 _settingsManager.PosPrinterSettings.SlovenianCharSupport, (PrintAlign)_printerSet.StaffPrintAlign);
@@ -102,7 +102,7 @@ namespace EldaRex.Line
             LinePrintHelper.GoToNextLine(port);
             // The bill type ID must be a key from 1 to 6, or the lookup throws and Print returns
             // false. The text is cut to 60% of the width; at 42 columns that is 25 characters.
-            var billTypeTxt = LinePrintHelper.TruncateText(_billTypeOut[(int)_bill.BillTypeID], (int)(_width * 0.6));
+            var billTypeTxt = LinePrintHelper.TruncateText(_billTypeOut[_bill.BillTypeID], (int)(_width * 0.6));
             LinePrintHelper.PrintLineAligned(port, billTypeTxt, _width, _settingsManager.PosPrinterSettings.SlovenianCharSupport, PrintAlign.Left);
             LinePrintHelper.DrawLine(port, _width, '-', _settingsManager.PosPrinterSettings.SlovenianCharSupport);
 
@@ -112,7 +112,7 @@ namespace EldaRex.Line
 
             LinePrintHelper.GoToNextLine(port);
 
-            if (_printerSet.StaffPrint && _printerSet.StaffPrintLoc == -1)
+            if (_printerSet.StaffPrint && _printerSet.StaffPrintLoc == (int)StaffPrintLocEnum.End)
             {
                 string s = _printerSet.StaffPrefix + " " + _bill.StaffName;
                 // The check counts characters; a line as long as the width or longer splits into

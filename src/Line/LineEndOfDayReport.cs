@@ -33,15 +33,15 @@ namespace EldaRex.Line
         /// Maps BillType to its caption; a BillType outside 1–6 throws KeyNotFoundException in
         /// PrintBillDiary, which aborts the whole print.
         /// </summary>
-        private readonly System.Collections.Generic.Dictionary<int, string> _billTypeOut =
-            new System.Collections.Generic.Dictionary<int, string>
+        private readonly Dictionary<int, string> _billTypeOut =
+            new Dictionary<int, string>
             {
-                { 1, Localize.CashFromInvoicesEnum},
-                { 2, Localize.CashDepositEnum},
-                { 3, Localize.CashWithdrawalEnum},
-                { 4, Localize.CashReturnEnum},
-                { 5, Localize.PresonalWithdrawalEnum},
-                { 6, Localize.InvoiceReversalEnum}
+                {(int)PosBills.EnumOut.CashFromInvoices, Localize.CashFromInvoicesEnum},
+                {(int)PosBills.EnumOut.CashDeposit, Localize.CashDepositEnum},
+                {(int)PosBills.EnumOut.CashWithdrawal, Localize.CashWithdrawalEnum},
+                {(int)PosBills.EnumOut.CashReturn, Localize.CashReturnEnum},
+                {(int)PosBills.EnumOut.PresonalWithdrawal, Localize.PresonalWithdrawalEnum},
+                {(int)PosBills.EnumOut.InvoiceReversal, Localize.InvoiceReversalEnum}
             };
 
         public LineEndOfDayReport(SettingsManager settingsManager, BillDiary diary, TurnOverForDay turnOver,
